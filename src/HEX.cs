@@ -35,7 +35,7 @@ namespace telroVex.Utility
         /// <summary>
         /// この形状の要素数
         /// </summary>
-        public override Int32 Count { get { return COUNT; } }
+        public Int32 Count { get { return COUNT; } }
 
         /// <summary>
         /// HEXのコンストラクタです。
