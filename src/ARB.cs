@@ -127,9 +127,9 @@ namespace telroVex.Utility
                     t[4] = Data[i + 12]; t[5] = Data[i + 15]; t[6] = Data[i + 18]; t[7] = Data[i + 21];
                     switch (i)
                     {
-                        case 0: p.X = t.MinValueIndex(); break;
-                        case 1: p.Y = t.MinValueIndex(); break;
-                        default: p.Z = t.MinValueIndex(); break;
+                        case 0: p.X = t[t.MinValueIndex()]; break;
+                        case 1: p.Y = t[t.MinValueIndex()]; break;
+                        default: p.Z = t[t.MinValueIndex()]; break;
                     }
                 }
                 return p;
@@ -150,9 +150,9 @@ namespace telroVex.Utility
                     t[4] = Data[i + 12]; t[5] = Data[i + 15]; t[6] = Data[i + 18]; t[7] = Data[i + 21];
                     switch (i)
                     {
-                        case 0: p.X = t.MaxValueIndex(); break;
-                        case 1: p.Y = t.MaxValueIndex(); break;
-                        default: p.Z = t.MaxValueIndex(); break;
+                        case 0: p.X = t[t.MaxValueIndex()]; break;
+                        case 1: p.Y = t[t.MaxValueIndex()]; break;
+                        default: p.Z = t[t.MaxValueIndex()]; break;
                     }
                 }
                 return p;

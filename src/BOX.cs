@@ -176,9 +176,9 @@ namespace telroVex.Utility
                     val[7] = Data[i] + Data[i + 6] + Data[i + 9];
                     switch (i)
                     {
-                        case 0: cod.X = ArrayUtil.MinValueIndex(val); break;
-                        case 1: cod.Y = ArrayUtil.MinValueIndex(val); break;
-                        case 2: cod.Z = ArrayUtil.MinValueIndex(val); break;
+                        case 0: cod.X = val[ArrayUtil.MinValueIndex(val)]; break;
+                        case 1: cod.Y = val[ArrayUtil.MinValueIndex(val)]; break;
+                        case 2: cod.Z = val[ArrayUtil.MinValueIndex(val)]; break;
                     }
                 }
                 return cod;
@@ -213,9 +213,9 @@ namespace telroVex.Utility
                     val[7] = Data[i] + Data[i + 6] + Data[i + 9];
                     switch (i)
                     {
-                        case 0: cod.X = ArrayUtil.MaxValueIndex(val); break;
-                        case 1: cod.Y = ArrayUtil.MaxValueIndex(val); break;
-                        case 2: cod.Z = ArrayUtil.MaxValueIndex(val); break;
+                        case 0: cod.X = val[ArrayUtil.MaxValueIndex(val)]; break;
+                        case 1: cod.Y = val[ArrayUtil.MaxValueIndex(val)]; break;
+                        case 2: cod.Z = val[ArrayUtil.MaxValueIndex(val)]; break;
                     }
                 }
                 return cod;

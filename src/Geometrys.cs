@@ -24,10 +24,9 @@ namespace telroVex.Utility
                         ll.Add(d);
                     }
                 }
-                // List.Sort with the default comparer requires Vector3d to implement IComparable.
-                // If it does not, this throws InvalidOperationException as soon as two or more
-                // points are collected.
-                ll.Sort();
+                // Vector3d is not IComparable, so the points are ordered by their length from the
+                // origin, as in Intersection.
+                ll.Sort(new Vector3dLengthComparer());
                 return ll;
             }
             catch
@@ -94,8 +93,7 @@ namespace telroVex.Utility
         }
 
         /// <summary>
-        /// Like GetBoundarys, but ordered by Vector3dLengthComparer instead of the default Vector3d
-        /// order.
+        /// Like GetBoundarys: every crossing over all shapes, ordered by Vector3dLengthComparer.
         /// </summary>
         public List<Vector3d> Intersection(Vector3d p, Vector3d v)
         {

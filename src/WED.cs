@@ -208,15 +208,15 @@ namespace telroVex.Utility {
           switch (i) {
             //x座標で一番小さい値を格納する
             case 0:
-              tempVec.X = ArrayUtil.MinValueIndex(temp);
+              tempVec.X = temp[ArrayUtil.MinValueIndex(temp)];
               break;
             //y座標で一番小さい値を格納する
             case 1:
-              tempVec.Y = ArrayUtil.MinValueIndex(temp);
+              tempVec.Y = temp[ArrayUtil.MinValueIndex(temp)];
               break;
             //z座標で一番小さい値を格納する
             case 2:
-              tempVec.Z = ArrayUtil.MinValueIndex(temp);
+              tempVec.Z = temp[ArrayUtil.MinValueIndex(temp)];
               break;
           }
         }
@@ -253,15 +253,15 @@ namespace telroVex.Utility {
           switch (i) {
             //x座標で一番大きい値を格納する
             case 0:
-              tempVec.X = ArrayUtil.MaxValueIndex(temp);
+              tempVec.X = temp[ArrayUtil.MaxValueIndex(temp)];
               break;
             //y座標で一番大きい値を格納する
             case 1:
-              tempVec.Y = ArrayUtil.MaxValueIndex(temp);
+              tempVec.Y = temp[ArrayUtil.MaxValueIndex(temp)];
               break;
             //z座標で一番大きい値を格納する
             case 2:
-              tempVec.Z = ArrayUtil.MaxValueIndex(temp);
+              tempVec.Z = temp[ArrayUtil.MaxValueIndex(temp)];
               break;
           }
         }
