@@ -134,7 +134,7 @@ namespace telroVex.Utility
             {
                 double r, d6, d7, d8;
 
-                r = (this.Data[6] - Math.Sqrt(MathUtil.Sqr(this.Data[3] - this.Data[0])
+                r = Math.Sqrt(MathUtil.Sqr(this.Data[6]) - (MathUtil.Sqr(this.Data[3] - this.Data[0])
                                                          + MathUtil.Sqr(this.Data[4] - this.Data[1])
                                                          + MathUtil.Sqr(this.Data[5] - this.Data[2]))) / 2.0;
                 d6 = Math.Min(this.Data[0], this.Data[3]) - r;
@@ -156,7 +156,7 @@ namespace telroVex.Utility
             {
                 double r, d6, d7, d8;
 
-                r = (this.Data[6] - Math.Sqrt(MathUtil.Sqr(this.Data[3] - this.Data[0])
+                r = Math.Sqrt(MathUtil.Sqr(this.Data[6]) - (MathUtil.Sqr(this.Data[3] - this.Data[0])
                                                          + MathUtil.Sqr(this.Data[4] - this.Data[1])
                                                          + MathUtil.Sqr(this.Data[5] - this.Data[2]))) / 2.0;
                 d6 = Math.Max(this.Data[0], this.Data[3]) + r;

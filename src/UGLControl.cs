@@ -130,6 +130,8 @@ namespace telroVex.Utility
 
             {
 
+                InitializeComponent();
+
                 this.C_DEF_MATRIX = new Matrix4d((double)1.0, (double)0.0, (double)0.0, (double)0.0, (double)0.0, (double)1.0, (double)0.0, (double)0.0, (double)0.0, (double)0.0, (double)1.0, (double)0.0, (double)0.0, (double)0.0, (double)0.0, (double)1.0);
 
 
