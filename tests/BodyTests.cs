@@ -138,10 +138,23 @@ namespace telroVex.Utility.Tests
         [Fact]
         public void Arb()
         {
-            CheckBody(Cube(9),
+            // The bottom face is given crossed (1, 2, 4, 3); MakeSurface puts it round.
+            ARB a = new ARB(9, 0, 0, 0, 2, 0, 0, 2, 2, 0, 0, 2, 0, 0, 0, 2, 2, 0, 2, 2, 2, 2, 0, 2, 2,
+                1243, 5678, 1265, 2376, 3487, 4158);
+            CheckBody(a,
                 new[] { V(1, 1, 1), V(2, 2, 2) }, new[] { V(3, 1, 1), V(1, 1, -0.1) },
                 V(-1, 1, 1), V(1, 0, 0), new[] { V(0, 1, 1), V(2, 1, 1) },
                 V(0, 0, 0), V(2, 2, 2), 6);
+            foreach (Surface s in a.Surf)
+            {
+                // Every face turns one way about its normal, which points out of the cube.
+                Assert.True(Vector3d.Dot(s.Norm[0], s.Vert[0] - V(1, 1, 1)) > 0);
+                for (int k = 0; k < 4; k++)
+                {
+                    Vector3d turn = Vector3d.Cross(s.Vert[(k + 1) % 4] - s.Vert[k], s.Vert[(k + 2) % 4] - s.Vert[(k + 1) % 4]);
+                    Assert.True(Vector3d.Dot(turn, s.Norm[0]) > 0);
+                }
+            }
         }
 
         [Fact]
@@ -193,6 +206,21 @@ namespace telroVex.Utility.Tests
                 new[] { V(0, 0, 2.9), V(-1.9, 1.9, 0), V(1, 1, 0) }, new[] { V(0, 0, 3.1), V(-2.1, 2.1, 0), V(1.1, 1.1, 0) },
                 V(-5, 5, 0), V(1, -1, 0), new[] { V(-2, 2, 0), V(2, -2, 0) },
                 V(-h, -h, -3), V(h, h, 3), 900);
+        }
+
+        [Fact]
+        public void TorSkewRayFindsAllFourCrossingsOnTheSurface()
+        {
+            TOR t = new TOR(1, 0, 0, 0, 3, 1, 0, 0, 3);
+            Vector3d p = V(-6, 0.7, 0.3);
+            List<Vector3d> hits = t.Intersection(p, V(1, 0.15, 0.02));
+            Assert.Equal(4, hits.Count);
+            foreach (Vector3d h in hits)
+            {
+                double ring = Math.Sqrt(h.X * h.X + h.Y * h.Y) - 3.0;
+                Assert.Equal(1.0, ring * ring + h.Z * h.Z, 9);
+            }
+            Assert.Equal(4, hits.Select(h => Math.Round((h - p).Length, 6)).Distinct().Count());
         }
 
         [Fact]
