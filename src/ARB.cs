@@ -398,11 +398,10 @@ namespace telroVex.Utility
                         BooleanSwitch bsw = new BooleanSwitch("En_Switch", "");
                         if (bsw.Enabled == true) 
                         {
-                            // Data[i + 23] is one slot before this face's code, so for the first
-                            // face it reports the z of vertex 8.
-                            throw new Exception(string.Format("[ARB] vertex parameter {0} is defined in more than two vertices. (No={1})", Convert.ToInt32(Data[i + 23]), Number));
+                            // Data[i + 24] is this face's code.
+                            throw new Exception(string.Format("[ARB] vertex parameter {0} is defined in more than two vertices. (No={1})", Convert.ToInt32(Data[i + 24]), Number));
                         }
-                        throw new Exception(string.Format("[ARB]頂点パラメータ{0}で頂点が2つ以下で定義されています。(No={1})", Convert.ToInt32(Data[i + 23]), Number));
+                        throw new Exception(string.Format("[ARB]頂点パラメータ{0}で頂点が2つ以下で定義されています。(No={1})", Convert.ToInt32(Data[i + 24]), Number));
                     }
                     n0 = i + 1;
                 }

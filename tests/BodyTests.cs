@@ -292,6 +292,7 @@ namespace telroVex.Utility.Tests
             // A face code with two vertices, and a face whose fourth vertex is off its plane.
             Exception e = Assert.Throws<Exception>(() => new ARB(9, 0, 0, 0, 2, 0, 0, 2, 2, 0, 0, 2, 0, 0, 0, 2, 2, 0, 2, 2, 2, 2, 0, 2, 2,
                 12, 5678, 1265, 2376, 3487, 4158));
+            Assert.Contains("パラメータ12で", e.Message);
             Assert.Contains("(No=9)", e.Message);
             e = Assert.Throws<Exception>(() => new ARB(9, 0, 0, 0, 2, 0, 0, 2, 2, 1, 0, 2, 0, 0, 0, 2, 2, 0, 2, 2, 2, 2, 0, 2, 2,
                 1234, 5678, 1265, 2376, 3487, 4158));
