@@ -56,11 +56,14 @@ namespace telroVex.Core
             double p = C - 3.0 * B * B / 8.0;
             double q = D - B * C / 2.0 + B * B * B / 8.0;
             double r = E - B * D / 4.0 + B * B * C / 16.0 - 3.0 * B * B * B * B / 256.0;
+            // The largest root m of the resolvent cubic is positive unless q is 0; then
+            // (y² + p/2 + m)² = 2m·(y - q/(4m))² splits the quartic into two quadratics.
+            double m = q == 0.0 ? 0.0 : CubicMaxRoot(p, p * p / 4.0 - r, -q * q / 8.0);
             List<double> ys = new List<double>();
-            if (Math.Abs(q) < 1e-14 * (1.0 + Math.Abs(p) * Math.Sqrt(Math.Abs(p)) + Math.Abs(r)))
+            if (m <= 1e-14 * (1.0 + Math.Abs(p)))
             {
                 // y⁴ + p·y² + r = 0 is a quadratic in y².
-                foreach (double z in Quadratic(1.0, p, r))
+                foreach (double z in Quadratic(p, r))
                 {
                     if (z < 0.0) continue;
                     ys.Add(Math.Sqrt(z));
@@ -69,12 +72,9 @@ namespace telroVex.Core
             }
             else
             {
-                // The largest root m of the resolvent cubic is positive, and then
-                // (y² + p/2 + m)² = 2m·(y - q/(4m))² splits the quartic into two quadratics.
-                double m = CubicMaxRoot(p, p * p / 4.0 - r, -q * q / 8.0);
                 double s = Math.Sqrt(2.0 * m);
-                ys.AddRange(Quadratic(1.0, s, p / 2.0 + m - q / (2.0 * s)));
-                ys.AddRange(Quadratic(1.0, -s, p / 2.0 + m + q / (2.0 * s)));
+                ys.AddRange(Quadratic(s, p / 2.0 + m - q / (2.0 * s)));
+                ys.AddRange(Quadratic(-s, p / 2.0 + m + q / (2.0 * s)));
             }
             List<double> roots = new List<double>();
             foreach (double y in ys)
@@ -95,11 +95,14 @@ namespace telroVex.Core
             return roots.ToArray();
         }
 
-        private static IEnumerable<double> Quadratic(double a, double b, double c)
+        /// <summary>
+        /// Real roots of t² + b·t + c = 0.
+        /// </summary>
+        private static IEnumerable<double> Quadratic(double b, double c)
         {
-            double disc = b * b - 4.0 * a * c;
+            double disc = b * b - 4.0 * c;
             if (disc < 0.0) yield break;
-            // The root of larger size is taken first, and the other from the product c/a, which
+            // The root of larger size is taken first, and the other from the product c, which
             // avoids cancellation.
             double k = -0.5 * (b + (b < 0.0 ? -1.0 : 1.0) * Math.Sqrt(disc));
             if (k == 0.0)
@@ -107,7 +110,7 @@ namespace telroVex.Core
                 yield return 0.0;
                 yield break;
             }
-            yield return k / a;
+            yield return k;
             if (disc > 0.0) yield return c / k;
         }
 
