@@ -160,8 +160,12 @@ namespace telroVex.Utility
                 SPH unit = new SPH(Number, 0.0, 0.0, 0.0, 1.0);
                 unit.MakeSurface();
                 Vector3d c = new Vector3d(Data[0], Data[1], Data[2]);
-                Vector3d[] a = new Vector3d[3];
-                for (int i = 0; i < 3; i++) a[i] = new Vector3d(Data[3 + 3 * i], Data[4 + 3 * i], Data[5 + 3 * i]);
+                Vector3d[] a = new Vector3d[3], an = new Vector3d[3];
+                for (int i = 0; i < 3; i++)
+                {
+                    a[i] = new Vector3d(Data[3 + 3 * i], Data[4 + 3 * i], Data[5 + 3 * i]);
+                    an[i] = Axis(i);
+                }
                 foreach (Surface s in unit.Surf)
                 {
                     for (int k = 0; k < s.Vert.Length; k++)
@@ -169,7 +173,7 @@ namespace telroVex.Utility
                         Vector3d q = s.Vert[k];
                         Vector3d n = s.Norm[k];
                         s.Vert[k] = c + q.X * a[0] + q.Y * a[1] + q.Z * a[2];
-                        s.Norm[k] = Vector3d.Normalize(n.X * Axis(0) + n.Y * Axis(1) + n.Z * Axis(2));
+                        s.Norm[k] = Vector3d.Normalize(n.X * an[0] + n.Y * an[1] + n.Z * an[2]);
                         MaxLength = Math.Max(MaxLength, s.Vert[k].Length);
                     }
                 }
