@@ -70,8 +70,8 @@ namespace telroVex.Utility
                 Data[12] = x5; Data[13] = y5; Data[14] = z5; Data[15] = x6; Data[16] = y6; Data[17] = z6;
                 Data[18] = x7; Data[19] = y7; Data[20] = z7; Data[21] = x8; Data[22] = y8; Data[23] = z8;
                 Data[24] = s1; Data[25] = s2; Data[26] = s3; Data[27] = s4; Data[28] = s5; Data[29] = s6;
-                // MakeTable reads Data, so Data must be filled first; the table is fixed here and
-                // is not rebuilt when Offset moves the vertices.
+                // MakeTable reads Data, so Data must be filled first; Offset rebuilds the table
+                // after it moves the vertices.
                 ATable = new double[26];
                 MakeTable();
                 Surf = null;
@@ -347,6 +347,7 @@ namespace telroVex.Utility
             Data[15] += x; Data[16] += y; Data[17] += z;
             Data[18] += x; Data[19] += y; Data[20] += z;
             Data[21] += x; Data[22] += y; Data[23] += z;
+            MakeTable();
         }
 
         /// <summary>

@@ -501,10 +501,12 @@ namespace telroVex.Utility
         {
             try
             {
-                // Only the base point in Data moves. HTable and Surf are left as they are.
+                // Only the base point in Data moves; HTable is rebuilt from it. Surf waits for
+                // MakeSurface, as in the other bodies.
                 Data[0] += x;
                 Data[1] += y;
                 Data[2] += z;
+                this.MakeTable();
             }
             catch { throw; }
         }

@@ -256,6 +256,27 @@ namespace telroVex.Utility.Tests
             }
         }
 
+        [Fact]
+        public void HexAndArbAnswerAtTheirNewPlaceAfterOffset()
+        {
+            // Both answer from a plane table, which Offset must rebuild. Each is moved by 10 along x.
+            Geometry[] bodies = { new HEX(11, 0, 0, -1, 0, 0, 2, 3, 1, 0, 0), Cube(9) };
+            Vector3d[] centres = { V(0, 0, 0), V(1, 1, 1) };
+            double[] half = { 1.5, 1.0 };
+            for (int i = 0; i < bodies.Length; i++)
+            {
+                Geometry g = bodies[i];
+                g.Offset(10, 0, 0);
+                Vector3d c = centres[i] + V(10, 0, 0);
+                Assert.True(g.PointIsInSide(c), g.Name());
+                Assert.False(g.PointIsInSide(centres[i]), g.Name());
+                List<Vector3d> hits = g.Intersection(c - V(60, 0, 0), V(1, 0, 0)).OrderBy(h => h.X).ToList();
+                Assert.Equal(2, hits.Count);
+                Near(c - V(half[i], 0, 0), hits[0]);
+                Near(c + V(half[i], 0, 0), hits[1]);
+            }
+        }
+
         /// <summary>
         /// Each body rejects its checked mistake with its own tag and the body number.
         /// </summary>
