@@ -149,10 +149,9 @@ namespace telroVex.Utility
                             }
 
 
-                            // Every group ends with two more lines. Because the caller drops blank
-                            // lines, these two reads consume the following non-blank lines.
+                            // Every group ends with the separator line; the blank line after it
+                            // was already dropped by the caller.
                             st = sb.Read("");     // メッシュ区切り
-                            st = sb.Read("");     // 空白行
                         }
                     }
                 }

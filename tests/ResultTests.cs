@@ -96,19 +96,20 @@ namespace telroVex.Utility.Tests
             Assert.Contains("FormatException", e.Message);
         }
 
-        static string MeshGroup(string lo, string hi, params string[] flux)
+        /// <summary>One row group, ended as the reader describes: the separator, then a blank line.</summary>
+        static string MeshGroup(string ylo, string yhi, string lo, string hi, params string[] flux)
         {
             string xs = "{0,36}{1,11} {2,11}";
             return Lines(
                 string.Format("   z-mesh = {0,11} {1,11}", "0.0", "1.0"),
-                string.Format("   y-mesh = {0,11} {1,11}", "0.0", "2.0"),
+                string.Format("   y-mesh = {0,11} {1,11}", ylo, yhi),
                 string.Format(xs, "x-low", "0.0", "1.0"),
                 string.Format(xs, "x-high", "1.0", "3.0"),
                 "   energy flux",
                 string.Format("   e-bin  = {0,11} {1,11} {2,11} {3,11}", lo, hi, flux[0], flux[1]),
                 string.Format(xs, "error", "0.10", "0.20"),
                 " ------------------------------------------------",
-                " end of group");
+                "");
         }
 
         [Fact]
@@ -116,20 +117,24 @@ namespace telroVex.Utility.Tests
         {
             string header = " iq ={0,5} nx ={1,5} ny ={2,5} nz ={3,5} ne ={4,5}";
             string path = PictTests.Write(" ncases =     1000\n\n"
-                + string.Format(header, -1, 2, 1, 1, 1) + "\n" + MeshGroup("0.0", "0.5", "2.0E+03", "5.0E+02")
-                + "\n" + string.Format(header, 0, 2, 1, 1, 1) + "\n" + MeshGroup("0.5", "1.0", "1.0E+00", "0.0"));
+                + string.Format(header, -1, 2, 2, 1, 1) + "\n" + MeshGroup("0.0", "2.0", "0.0", "0.5", "2.0E+03", "5.0E+02")
+                + MeshGroup("2.0", "4.0", "0.0", "0.5", "3.0E+03", "4.0E+03")
+                + string.Format(header, 0, 2, 1, 1, 1) + "\n" + MeshGroup("0.0", "2.0", "0.5", "1.0", "1.0E+00", "0.0"));
             EGSOutputMesh meshes = EGSOutputMesh.Read(path);
 
             Assert.Equal(2, meshes.Count);
             Mesh m = meshes[0];
             Assert.Equal(-1, m.iq);
             Assert.Equal(new[] { "0.0", "1.0", "3.0" }, m.GetMesh(0));
-            Assert.Equal(new[] { "0.0", "2.0" }, m.GetMesh(1));
+            Assert.Equal(new[] { "0.0", "2.0", "4.0" }, m.GetMesh(1));
             Assert.Equal(new[] { "0.0", "0.5" }, m.GetMesh(3));
             Assert.Equal(2, m.GroupCount(0));
             Assert.Equal("2.0000E+00", m.flux[0, 0, 0, 0]);
             Assert.Equal("5.0000E-01", m.flux[0, 0, 0, 1]);
             Assert.Equal("0.20", m.err[0, 0, 0, 1]);
+            Assert.Equal("3.0000E+00", m.flux[0, 0, 1, 0]);
+            Assert.Equal("4.0000E+00", m.flux[0, 0, 1, 1]);
+            Assert.Equal("0.10", m.err[0, 0, 1, 0]);
             Assert.Equal("1.0000E-03", meshes[1].flux[0, 0, 0, 0]);
             Assert.Equal("1.0", meshes[1].e[1]);
         }
