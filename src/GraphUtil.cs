@@ -47,9 +47,13 @@ namespace telroVex.Utility
 
                     // The edge is walked from its low end to its high end. lk and hk end up as the
                     // bands of the low and high end points, and every boundary strictly between
-                    // them is a crossing.
+                    // them is a crossing. An end below the first boundary counts as band -1, and
+                    // one above the last boundary, or on it, as band NumHeight; a crossing of the
+                    // first or last boundary goes into the one band that it borders.
                     if (vecList[i].W < vecList[j].W) // 左端が低い場合
                     {
+                        lk = vecList[i].W < fHeight[0] ? -1 : NumHeight;
+                        hk = vecList[j].W < fHeight[0] ? -1 : NumHeight;
                         for (k = 0; k < NumHeight; k++)
                         {
                             if (fHeight[k] < vecList[i].W 
@@ -57,17 +61,15 @@ namespace telroVex.Utility
                             {
                                 fCross[k].Add(vecList[i]);
                                 lk = k;
-                                hk = k;
                             }
                             else if (fHeight[k] == vecList[i].W) // 左端が基準とするグリッドの境界線に一致する
                             {
                                 // A vertex exactly on boundary k belongs to both neighbouring
-                                // bands. It is added to band k - 1 and band k, so this branch
-                                // needs k >= 1.
-                                fCross[k - 1].Add(vecList[i]);
+                                // bands. It is added to band k - 1 and band k; on the first
+                                // boundary there is only band k.
+                                if (k > 0) fCross[k - 1].Add(vecList[i]);
                                 fCross[k].Add(vecList[i]);
                                 lk = k;
-                                hk = k;
                             }
 
                             if (fHeight[k] < vecList[j].W 
@@ -90,8 +92,8 @@ namespace telroVex.Utility
                             r.Y = vecList[i].Y + (vecList[j].Y - vecList[i].Y) * t;
                             r.Z = vecList[i].Z + (vecList[j].Z - vecList[i].Z) * t;
                             r.W = fHeight[k];
-                            fCross[k - 1].Add(r);
-                            fCross[k].Add(r);
+                            if (k > 0) fCross[k - 1].Add(r);
+                            if (k < NumHeight) fCross[k].Add(r);
                         }
                     }
                     else if (vecList[i].W == vecList[j].W) // 左端が右端と等しい場合
@@ -101,28 +103,31 @@ namespace telroVex.Utility
                             if (fHeight[k] <= vecList[i].W 
                                 && vecList[i].W < fHeight[k + 1])
                                 fCross[k].Add(vecList[i]);
+                            // On a boundary, the band below it takes the vertex too.
+                            else if (vecList[i].W == fHeight[k + 1])
+                                fCross[k].Add(vecList[i]);
                         }
                     }
                     else // 右端が低い場合
                     {
                         // This is the mirror of the rising case. Bands are scanned from the top
                         // down, so the high end is vertex i and the low end is vertex j.
+                        hk = vecList[i].W < fHeight[0] ? -1 : NumHeight;
+                        lk = vecList[j].W < fHeight[0] ? -1 : NumHeight;
                         for (k = NumHeight - 1; k >= 0; k--)
                         {
                             if (fHeight[k] < vecList[i].W 
                                 && vecList[i].W < fHeight[k + 1])
                             {
                                 fCross[k].Add(vecList[i]);
-                                lk = k;
                                 hk = k;
                             }
                             else if (fHeight[k] == vecList[i].W)
                             {
-                                fCross[k - 1].Add(vecList[i]);
+                                if (k > 0) fCross[k - 1].Add(vecList[i]);
                                 fCross[k].Add(vecList[i]);
                                 // With the high end on boundary k, the edge lies below it, so the
                                 // top band reached is k - 1.
-                                lk = k - 1;
                                 hk = k - 1;
                             }
                             if (fHeight[k] < vecList[j].W 
@@ -142,8 +147,8 @@ namespace telroVex.Utility
                             r.Y = vecList[j].Y + (vecList[i].Y - vecList[j].Y) * t;
                             r.Z = vecList[j].Z + (vecList[i].Z - vecList[j].Z) * t;
                             r.W = fHeight[k];
-                            fCross[k].Add(r);
-                            fCross[k - 1].Add(r);
+                            if (k < NumHeight) fCross[k].Add(r);
+                            if (k > 0) fCross[k - 1].Add(r);
                         }
                     }
                 }
@@ -563,12 +568,11 @@ namespace telroVex.Utility
                 // when delta.X is close to 1.
                 x = Math.Sqrt(Math.Max(1 - MathUtil.Sqr(delta.X), 0));
 
+                // m2 divides by nothing, so it needs no guard: an axis along X has x = 0 and is
+                // still turned onto Z.
                 Matrix4d m2 = Matrix4d.Identity;
-                if (x != 0)
-                {
-                    m2.Row0 = new Vector4d(x, 0, delta.X, 0);
-                    m2.Row2 = new Vector4d(-delta.X, 0, x, 0);
-                }
+                m2.Row0 = new Vector4d(x, 0, delta.X, 0);
+                m2.Row2 = new Vector4d(-delta.X, 0, x, 0);
 
                 Matrix4d m3 = Matrix4d.Identity;
                 m3.Row0 = new Vector4d(Math.Cos(rad), Math.Sin(rad), 0, 0);
@@ -824,7 +828,7 @@ namespace telroVex.Utility
 
                 // Truncated powers (x - Xj)^jisu are formed only for knots at or left of x. Knots
                 // to the right contribute zero.
-                for (int j = 0; j <= hani; j++)
+                for (int j = 0; j <= hani && xyw[j].X <= x; j++)
                 {
                     bk[j] = Math.Pow(x - xyw[j].X, jisu);
                 }

@@ -20,6 +20,22 @@ namespace telroVex.Utility.Tests
             List<Vector4d>[] bands = GraphUtil.Contfa(square, new[] { 0.0, 1.0, 2.0 });
             Assert.Equal(new[] { square[0], new Vector4d(0.5, 0, 0, 1), new Vector4d(0.5, 1, 0, 1), square[3] }, bands[0]);
             Assert.Equal(new[] { new Vector4d(0.5, 0, 0, 1), square[1], square[2], new Vector4d(0.5, 1, 0, 1) }, bands[1]);
+
+            // W = x + y over a triangle with a corner on the first boundary, one below it and one
+            // above the last: the first and last boundaries cut too, walked either way round.
+            double[] h = { 0.0, 1.0, 2.0 };
+            Vector4d a = new Vector4d(0, 0, 0, 0), b = new Vector4d(0, -1, 0, -1), c = new Vector4d(3, 0, 0, 3);
+            Vector4d b0 = new Vector4d(0.75, -0.75, 0, 0), b1 = new Vector4d(1.5, -0.5, 0, 1), b2 = new Vector4d(2.25, -0.25, 0, 2);
+            Vector4d c1 = new Vector4d(1, 0, 0, 1), c2 = new Vector4d(2, 0, 0, 2);
+            bands = GraphUtil.Contfa(new[] { a, b, c }, h);
+            Assert.Equal(new[] { a, b0, b1, c1 }, bands[0]);
+            Assert.Equal(new[] { b1, b2, c2, c1 }, bands[1]);
+            bands = GraphUtil.Contfa(new[] { a, c, b }, h);
+            Assert.Equal(new[] { a, c1, b1, b0 }, bands[0]);
+            Assert.Equal(new[] { c1, c2, b2, b1 }, bands[1]);
+            // A flat edge on a boundary belongs to the band below it too.
+            Vector4d[] flat = { new Vector4d(0, 0, 0, 1), new Vector4d(1, 0, 0, 1), new Vector4d(0, 1, 0, 0.5) };
+            Assert.Equal(flat, GraphUtil.Contfa(flat, h)[0]);
         }
 
         [Fact]
@@ -64,6 +80,9 @@ namespace telroVex.Utility.Tests
             // About the vertical line through (1, 1): (2, 1, 5) goes to (1, 2, 5).
             Matrix4d m = GraphUtil.CreateRotateMatrix(Math.PI / 2, new Vector3d(1, 1, 0), new Vector3d(1, 1, 3));
             Near(new Vector3d(1, 2, 5), GraphUtil.MxM(new Vector3d(2, 1, 5), m));
+            // About a line along x through (0, 1, 1): (2, 1, 2) goes to (2, 0, 1).
+            m = GraphUtil.CreateRotateMatrix(Math.PI / 2, new Vector3d(0, 1, 1), new Vector3d(5, 1, 1));
+            Near(new Vector3d(2, 0, 1), GraphUtil.MxM(new Vector3d(2, 1, 2), m));
             // About the tilted axis (1, 1, 1) a third of a turn cycles the axes.
             m = GraphUtil.CreateRotateMatrix(2 * Math.PI / 3, Vector3d.Zero, new Vector3d(1, 1, 1));
             Near(new Vector3d(0, 1, 0), GraphUtil.MxM(new Vector3d(1, 0, 0), m));
