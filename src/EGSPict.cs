@@ -564,7 +564,7 @@ namespace telroVex.Utility
 
                 // A history number of 0 is only a placeholder. Each "0" record starts a new
                 // history, and only non-empty histories are kept. Points before the first "0" go
-                // into this placeholder.
+                // into this placeholder. A segment still open at a "0" ends with its history.
                 ParticleHistory particleHistory = new ParticleHistory(0);
                 ParticleInfos particleInfos = new ParticleInfos();
                 while (!buff.EOB())
@@ -572,6 +572,8 @@ namespace telroVex.Utility
                     header = buff.Read("");     // header(Ashtars数値)
                     if (header == "0")
                     {
+                        if (particleInfos.Count > 0)
+                            particleHistory.Add(particleInfos);
                         if (particleHistory.Count > 0)
                             Particle.Add(particleHistory);
                         particleHistory = new ParticleHistory(buff.ReadInt(""));

@@ -47,7 +47,6 @@ MEND
 4 0.0 0.0 0.0 1.00 2 0.5
 -1
 5 1.0 2.0 3.0 0.3 2 x
--1
 9 -1
 0 8
 6 1 1 1 0.1 2 1
@@ -73,7 +72,8 @@ MEND
             Assert.Equal(1.25, h[0][0].Energy);
             Assert.Equal(1, h[0][0].Zone);
             Assert.Equal(0.5, h[0][0].Weight);
-            // A weight that is not a number keeps the default 1.
+            // The second segment is still open when the next history starts, and ends with its
+            // history. A weight that is not a number keeps the default 1.
             Assert.Equal(5, h[1][0].Kind);
             Assert.Equal(1.0, h[1][0].Weight);
             Assert.Equal(8, pict.Particle[1].No);
