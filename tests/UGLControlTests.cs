@@ -255,6 +255,13 @@ namespace telroVex.Utility.Tests
             f = Frame();
             Assert.True(f[100, 51] || f[99, 51] || f[100, 50] || f[99, 50]);
 
+            // 8 is one closed stroke: nothing crosses the inside of its upper loop.
+            Begin();
+            gl.glText("8", 240, At(100, 50), Matrix4d.Identity, UGLControl.TextAlign.MiddleCenter);
+            f = Frame();
+            Assert.True(Count(f) > 0);
+            Assert.False(Enumerable.Range(104, 4).Any(x => Enumerable.Range(69, 5).Any(y => f[x, y])));
+
             // Each alignment puts the text on its side of pos.
             foreach (UGLControl.TextAlign a in Enum.GetValues(typeof(UGLControl.TextAlign)))
             {
