@@ -243,6 +243,7 @@ namespace telroVex.Utility
         {
             try
             {
+                MaxLength = 0.0;
                 List<List<int>> lis = new List<List<int>>();    //形状書き時の定義
                 int i;
                 for (i = 0; i < 6; i++)

@@ -50,7 +50,7 @@ namespace telroVex.Utility
                 Vector3d v3 = new Vector3d(vx3, vy3, vz3);
                 // Both branches apply the same checks and differ only in message language. Each
                 // edge must be at least 1e-6 long, and each pair's InsideMulti must be at most
-                // 1e-4.
+                // 1e-4 in size.
                 BooleanSwitch bs = new System.Diagnostics.BooleanSwitch("En_Switch", "");
                 if (bs.Enabled)
                 {
@@ -60,11 +60,11 @@ namespace telroVex.Utility
                                                     " below the acceptable range. (No={1})", 1e-6, n));
                     if (v3.Length < 1e-6) throw new Exception(string.Format("[BOX] sides 3 length is defined in the {0}" +
                                                     " below the acceptable range. (No={1})", 1e-6, n));
-                    if (GraphUtil.InsideMulti(v1, v2) > 1e-4) throw new Exception(string.Format("[BOX] side 1 and side 2" +
+                    if (Math.Abs(GraphUtil.InsideMulti(v1, v2)) > 1e-4) throw new Exception(string.Format("[BOX] side 1 and side 2" +
                                                                  " is not defined on orthogonal. (No={0})", n));
-                    if (GraphUtil.InsideMulti(v1, v3) > 1e-4) throw new Exception(string.Format("[BOX] side 1 and side 3" +
+                    if (Math.Abs(GraphUtil.InsideMulti(v1, v3)) > 1e-4) throw new Exception(string.Format("[BOX] side 1 and side 3" +
                                                                  " is not defined on orthogonal. (No={0})", n));
-                    if (GraphUtil.InsideMulti(v2, v3) > 1e-4) throw new Exception(string.Format("[BOX] side 2 and side 3" +
+                    if (Math.Abs(GraphUtil.InsideMulti(v2, v3)) > 1e-4) throw new Exception(string.Format("[BOX] side 2 and side 3" +
                                                                  " is not defined on orthogonal. (No={0})", n));
                 }
                 else
@@ -72,9 +72,9 @@ namespace telroVex.Utility
                     if (v1.Length < 1e-6) throw new Exception(string.Format("[BOX]辺1の長さが許容範囲{0}以下で定義されています。(No={1})", 1e-6, n));
                     if (v2.Length < 1e-6) throw new Exception(string.Format("[BOX]辺2の長さが許容範囲{0}以下で定義されています。(No={1})", 1e-6, n));
                     if (v3.Length < 1e-6) throw new Exception(string.Format("[BOX]辺3の長さが許容範囲{0}以下で定義されています。(No={1})", 1e-6, n));
-                    if (GraphUtil.InsideMulti(v1, v2) > 1e-4) throw new Exception(string.Format("[BOX]辺1と辺2が直交に定義されていません。(No={0})", n));
-                    if (GraphUtil.InsideMulti(v1, v3) > 1e-4) throw new Exception(string.Format("[BOX]辺1と辺3が直交に定義されていません。(No={0})", n));
-                    if (GraphUtil.InsideMulti(v2, v3) > 1e-4) throw new Exception(string.Format("[BOX]辺2と辺3が直交に定義されていません。(No={0})", n));
+                    if (Math.Abs(GraphUtil.InsideMulti(v1, v2)) > 1e-4) throw new Exception(string.Format("[BOX]辺1と辺2が直交に定義されていません。(No={0})", n));
+                    if (Math.Abs(GraphUtil.InsideMulti(v1, v3)) > 1e-4) throw new Exception(string.Format("[BOX]辺1と辺3が直交に定義されていません。(No={0})", n));
+                    if (Math.Abs(GraphUtil.InsideMulti(v2, v3)) > 1e-4) throw new Exception(string.Format("[BOX]辺2と辺3が直交に定義されていません。(No={0})", n));
                 }
                 #endregion
                 
@@ -339,6 +339,7 @@ namespace telroVex.Utility
         {
             try
             {
+                MaxLength = 0.0;
                 Vector3d org = new Vector3d(Data[0], Data[1], Data[2]);
                 Vector3d dv1 = new Vector3d(Data[3], Data[4], Data[5]);
                 Vector3d dv2 = new Vector3d(Data[6], Data[7], Data[8]);

@@ -230,6 +230,7 @@ namespace telroVex.Utility
         {
             try
             {
+                MaxLength = 0.0;
                 // 長短の抽出
                 OpenTK.Vector3d cen = new Vector3d((this.Data[0] + this.Data[3]) / 2.0, (this.Data[1] + this.Data[4]) / 2.0, (this.Data[2] + this.Data[5]) / 2.0);
                 OpenTK.Vector3d rlon = new Vector3d(this.Data[0] - cen.X, this.Data[1] - cen.Y, this.Data[2] - cen.Z);

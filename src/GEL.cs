@@ -157,6 +157,7 @@ namespace telroVex.Utility
         {
             try
             {
+                MaxLength = 0.0;
                 SPH unit = new SPH(Number, 0.0, 0.0, 0.0, 1.0);
                 unit.MakeSurface();
                 Vector3d c = new Vector3d(Data[0], Data[1], Data[2]);

@@ -259,6 +259,7 @@ namespace telroVex.Utility
         {
             try
             {
+                MaxLength = 0.0;
                 Double th = Math.PI * 2.0 / SLICES;     // 水平角
                 Double ph = Math.PI * 1.0 / STACKS;    // 垂直角
 
@@ -303,7 +304,7 @@ namespace telroVex.Utility
                         );
 
                     // MaxLength is the largest vertex distance from the world origin, not from the
-                    // center. It is never reset here, so it only grows across rebuilds.
+                    // center. It starts again from zero on each rebuild.
                     MaxLength = Math.Max(this.MaxLength, p1[i, 0].Length);
                     MaxLength = Math.Max(this.MaxLength, p1[i, 1].Length);
                     MaxLength = Math.Max(this.MaxLength, p1[i + 1, 1].Length);
@@ -600,6 +601,7 @@ namespace telroVex.Utility
         {
             try
             {
+                MaxLength = 0.0;
                 Double len = Math.Sqrt(MathUtil.Sqr(this.Data[3])
                                        + MathUtil.Sqr(this.Data[4])
                                        + MathUtil.Sqr(this.Data[5]));

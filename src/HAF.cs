@@ -150,6 +150,7 @@ namespace telroVex.Utility
         {
             try
             {
+                MaxLength = 0.0;
                 //変数
                 Vector3d p = new Vector3d(Data[0], Data[1], Data[2]);
                 // After Normalize, r is always 1; it is kept so the angle formulas match the

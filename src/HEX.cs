@@ -74,14 +74,14 @@ namespace telroVex.Utility
                     // 0.0001 by GraphUtil.InsideMulti. MakeTable rotates the side vector about the
                     // height axis, and that only gives the other hexagon faces when the two are
                     // perpendicular.
-                    if (GraphUtil.InsideMulti(v, a) > 0.0001) { throw new Exception(String.Format("[HEX] height and side vectors is not defined on orthogonal. (No={0})", n)); }
+                    if (Math.Abs(GraphUtil.InsideMulti(v, a)) > 0.0001) { throw new Exception(String.Format("[HEX] height and side vectors is not defined on orthogonal. (No={0})", n)); }
                 }
                 else
                 {
                     // 妥当性チェック
                     if (v.Length < 1e-06) { throw new Exception(String.Format("[HEX]高さが許容範囲{0}以下で定義されています。(No={1})", 1e-06, n)); }
                     if (w < 1e-06) { throw new Exception(String.Format("[HEX]半径が許容範囲{0}以下で定義されています。(No={1})", 1e-06, n)); }
-                    if (GraphUtil.InsideMulti(v, a) > 0.0001) { throw new Exception(String.Format("[HEX]高さベクトルと側面ベクトルが直交に定義されていません。(No={0})", n)); }
+                    if (Math.Abs(GraphUtil.InsideMulti(v, a)) > 0.0001) { throw new Exception(String.Format("[HEX]高さベクトルと側面ベクトルが直交に定義されていません。(No={0})", n)); }
                 }
 
                 // Data stores the raw inputs in order: base point 0..2, height vector 3..5, w at
@@ -212,7 +212,8 @@ namespace telroVex.Utility
                 double distanceMax = -1e+20;
 
                 // Each slab gives two planes. A hit on a plane counts only if the hit point also
-                // passes the inside test of all four slabs.
+                // passes the inside test of all four slabs, within a millionth of each slab's
+                // width, so that rounding does not put a hit outside its own plane.
                 for (int i = 0; i < 4; i++)
                 {
                     Int32 m0 = 3 * i + 14;
@@ -266,9 +267,9 @@ namespace telroVex.Utility
                                     Double sy = y;
                                     Double sz = z;
                                     Double pp = (sx - HTable[m2]) * HTable[m3] + (sy - HTable[m2 + 1]) * HTable[m3 + 1] + (sz - HTable[m2 + 2]) * HTable[m3 + 2];
-                                    if (pp < 0.0) { judge = false; break; }
+                                    if (pp < -HTable[m + 10] * 1e-6) { judge = false; break; }
                                     Double pp1 = (sx - HTable[m2] - HTable[m3]) * HTable[m3] + (sy - HTable[m2 + 1] - HTable[m3 + 1]) * HTable[m3 + 1] + (sz - HTable[m2 + 2] - HTable[m3 + 2]) * HTable[m3 + 2];
-                                    if (pp1 > 0.0) { judge = false; break; }
+                                    if (pp1 > HTable[m + 10] * 1e-6) { judge = false; break; }
                                 }
                             }
 
@@ -320,9 +321,9 @@ namespace telroVex.Utility
                                     Double sy = y;
                                     Double sz = z;
                                     Double pp = (sx - HTable[m2]) * HTable[m3] + (sy - HTable[m2 + 1]) * HTable[m3 + 1] + (sz - HTable[m2 + 2]) * HTable[m3 + 2];
-                                    if (pp < 0.0) { judge = false; break; }
+                                    if (pp < -HTable[m + 10] * 1e-6) { judge = false; break; }
                                     Double pp1 = (sx - HTable[m2] - HTable[m3]) * HTable[m3] + (sy - HTable[m2 + 1] - HTable[m3 + 1]) * HTable[m3 + 1] + (sz - HTable[m2 + 2] - HTable[m3 + 2]) * HTable[m3 + 2];
-                                    if (pp1 > 0.0) { judge = false; break; }
+                                    if (pp1 > HTable[m + 10] * 1e-6) { judge = false; break; }
                                 }
                             }
 
@@ -369,6 +370,7 @@ namespace telroVex.Utility
         {
             try
             {
+                MaxLength = 0.0;
                 // The local frame turns the height vector onto +Z. bufTh rotates about X and the
                 // asin term rotates about Y. When both Y and Z of the height vector are near zero,
                 // bufTh stays 0.

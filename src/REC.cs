@@ -38,18 +38,18 @@ namespace telroVex.Utility {
                     if (vv.Length < 1e-06) { throw new Exception(String.Format("[REC] height are defined in {0} below the acceptable range. (No={1})", 1e-06, n)); }
                     if (rr1.Length < 1e-06) { throw new Exception(String.Format("[REC] minor axis radius are defined in {0} below the acceptable range. (No={1})", 1e-06, n)); }
                     if (rr2.Length < 1e-06) { throw new Exception(String.Format("REC] major axis radius is defined in the {0} below the acceptable range. (No={1})", 1e-06, n)); }
-                    if (GraphUtil.InsideMulti(vv, rr1) > 0.0001) { throw new Exception(String.Format("[REC] height vector and minor axis is not defined on orthogonal. (No={0})", n)); }
-                    if (GraphUtil.InsideMulti(vv, rr2) > 0.0001) { throw new Exception(String.Format("[REC] height vector and major axis is not defined on orthogonal. (No={0})", n)); }
-                    if (GraphUtil.InsideMulti(rr1, rr2) > 0.0001) { throw new Exception(String.Format("[REC] minor axisr and major axis is not defined on orthogonal. (No={0})", n)); }
+                    if (Math.Abs(GraphUtil.InsideMulti(vv, rr1)) > 0.0001) { throw new Exception(String.Format("[REC] height vector and minor axis is not defined on orthogonal. (No={0})", n)); }
+                    if (Math.Abs(GraphUtil.InsideMulti(vv, rr2)) > 0.0001) { throw new Exception(String.Format("[REC] height vector and major axis is not defined on orthogonal. (No={0})", n)); }
+                    if (Math.Abs(GraphUtil.InsideMulti(rr1, rr2)) > 0.0001) { throw new Exception(String.Format("[REC] minor axisr and major axis is not defined on orthogonal. (No={0})", n)); }
                     #endregion
                 } else {
                     #region Format Check
                     if (vv.Length < 1e-06) { throw new Exception(String.Format("[REC]高さが許容範囲{0}以下で定義されています。(No={1})", 1e-06, n)); }
                     if (rr1.Length < 1e-06) { throw new Exception(String.Format("[REC]短軸半径が許容範囲{0}以下で定義されています。(No={1})", 1e-06, n)); }
                     if (rr2.Length < 1e-06) { throw new Exception(String.Format("[REC]長軸半径が許容範囲{0}以下で定義されています。(No={1})", 1e-06, n)); }
-                    if (GraphUtil.InsideMulti(vv, rr1) > 0.0001) { throw new Exception(String.Format("[REC]高さベクトルと短軸が直交に定義されていません。(No={0})", n)); }
-                    if (GraphUtil.InsideMulti(vv, rr2) > 0.0001) { throw new Exception(String.Format("[REC]高さベクトルと長軸が直交に定義されていません。(No={0})", n)); }
-                    if (GraphUtil.InsideMulti(rr1, rr2) > 0.0001) { throw new Exception(String.Format("[REC]短軸と長軸が直交に定義されていません。(No={0})", n)); }
+                    if (Math.Abs(GraphUtil.InsideMulti(vv, rr1)) > 0.0001) { throw new Exception(String.Format("[REC]高さベクトルと短軸が直交に定義されていません。(No={0})", n)); }
+                    if (Math.Abs(GraphUtil.InsideMulti(vv, rr2)) > 0.0001) { throw new Exception(String.Format("[REC]高さベクトルと長軸が直交に定義されていません。(No={0})", n)); }
+                    if (Math.Abs(GraphUtil.InsideMulti(rr1, rr2)) > 0.0001) { throw new Exception(String.Format("[REC]短軸と長軸が直交に定義されていません。(No={0})", n)); }
                     #endregion
                 }
 
@@ -280,6 +280,7 @@ namespace telroVex.Utility {
         /// </summary>
         public override void MakeSurface() {
             try {
+                MaxLength = 0.0;
                 double r1, r2, th;
                 double v = Math.Sqrt(Data[3] * Data[3] + Data[4] * Data[4] + Data[5] * Data[5]);
                 r2 = Math.Sqrt((Data[4] * Data[4]) + (Data[5] * Data[5]));

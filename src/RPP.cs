@@ -116,6 +116,7 @@ namespace telroVex.Utility {
         }
         public override void MakeSurface() {
             try {
+                MaxLength = 0.0;
                 // ps lists the eight corners as Data indices for x, y and z. Corners 0 to 3 lie on
                 // z1 and corners 4 to 7 on z2, going round the same way.
                 int[,] ps = new[, ]{{0,2,4},{1,2,4},{1,3,4},{0,3,4},

@@ -59,9 +59,9 @@ namespace telroVex.Utility {
         public void CheckNormal(Vector3d n) {
             try {
                 Vector3d v = GetNormal(Vert[0], Vert[1], Vert[2]);
-                // Only the first and third corners are swapped, reversing the winding; Norm keeps
-                // its order and is not recomputed.
-                if (GraphUtil.InsideMulti(v, n) < 0) GraphUtil.Swap(ref Vert[0], ref Vert[2]);
+                // Only the first and third corners are swapped, reversing the winding; their
+                // normals go with them and are not recomputed.
+                if (GraphUtil.InsideMulti(v, n) < 0) { GraphUtil.Swap(ref Vert[0], ref Vert[2]); GraphUtil.Swap(ref Norm[0], ref Norm[2]); }
             } catch {
                 throw;
             }

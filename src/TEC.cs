@@ -85,18 +85,18 @@ namespace telroVex.Utility
                     if (vecH.Length < 1.0e-6) throw new Exception(String.Format("[TEC] height are defined in {0} below the acceptable range. (No={1})", 1.0e-6, n));
                     if (vecD.Length < 1.0e-6) throw new Exception(String.Format("[TEC] minor axis radius are defined in {0} below the acceptable range.  (No={1})", 1.0e-6, n));
                     if (vecR.Length < 1.0e-6) throw new Exception(String.Format("[TEC] major axis radius is defined in the {0} below the acceptable range. (No={1})", 1.0e-6, n));
-                    if (GraphUtil.InsideMulti(vecH, vecD) > 0.0001) throw new Exception(String.Format("[TEC] height vector and minor axis is not defined on orthogonal. (No={0})", n));
-                    if (GraphUtil.InsideMulti(vecH, vecR) > 0.0001) throw new Exception(String.Format("[TEC] height vector and major axis is not defined on orthogonal. (No={0})", n));
-                    if (GraphUtil.InsideMulti(vecD, vecR) > 0.0001) throw new Exception(String.Format("[TEC] minor axisr and major axis is not defined on orthogonal. (No={0})", n));
+                    if (Math.Abs(GraphUtil.InsideMulti(vecH, vecD)) > 0.0001) throw new Exception(String.Format("[TEC] height vector and minor axis is not defined on orthogonal. (No={0})", n));
+                    if (Math.Abs(GraphUtil.InsideMulti(vecH, vecR)) > 0.0001) throw new Exception(String.Format("[TEC] height vector and major axis is not defined on orthogonal. (No={0})", n));
+                    if (Math.Abs(GraphUtil.InsideMulti(vecD, vecR)) > 0.0001) throw new Exception(String.Format("[TEC] minor axisr and major axis is not defined on orthogonal. (No={0})", n));
                 }
                 else
                 {
                     if (vecH.Length < 1.0e-6) throw new Exception(String.Format("[TEC]高さが許容範囲{0}以下で定義されています。(No={1})", 1.0e-6, n));
                     if (vecD.Length < 1.0e-6) throw new Exception(String.Format("[TEC]短軸半径が許容範囲{0}以下で定義されています。(No={1})", 1.0e-6, n));
                     if (vecR.Length < 1.0e-6) throw new Exception(String.Format("[TEC]長軸半径が許容範囲{0}以下で定義されています。(No={1})", 1.0e-6, n));
-                    if (GraphUtil.InsideMulti(vecH, vecD) > 0.0001) throw new Exception(String.Format("[TEC]高さベクトルと短軸が直交に定義されていません。(No={0})", n));
-                    if (GraphUtil.InsideMulti(vecH, vecR) > 0.0001) throw new Exception(String.Format("[TEC]高さベクトルと長軸が直交に定義されていません。(No={0})", n));
-                    if (GraphUtil.InsideMulti(vecD, vecR) > 0.0001) throw new Exception(String.Format("[TEC]短軸と長軸が直交に定義されていません。(No={0})", n));
+                    if (Math.Abs(GraphUtil.InsideMulti(vecH, vecD)) > 0.0001) throw new Exception(String.Format("[TEC]高さベクトルと短軸が直交に定義されていません。(No={0})", n));
+                    if (Math.Abs(GraphUtil.InsideMulti(vecH, vecR)) > 0.0001) throw new Exception(String.Format("[TEC]高さベクトルと長軸が直交に定義されていません。(No={0})", n));
+                    if (Math.Abs(GraphUtil.InsideMulti(vecD, vecR)) > 0.0001) throw new Exception(String.Format("[TEC]短軸と長軸が直交に定義されていません。(No={0})", n));
                 }
 
                 // パラメータの取得
@@ -325,8 +325,10 @@ namespace telroVex.Utility
 
 
                 // 解の場合わけ
-                double kt = 0.0;
-                double lt = 0.0;
+                // -1.0e+20 marks a side crossing that is not there. The side crossings and then
+                // the end caps are checked for either kind of equation.
+                double kt = -1.0e+20;
+                double lt = -1.0e+20;
                 if (Math.Abs(bf) <= 0.000001)
                 {
                     if (Math.Abs(bg) <= 0.000001)
@@ -351,128 +353,128 @@ namespace telroVex.Utility
                     k = be / bf;
                     k = ab2 - k;
 
-                    double ix, iy, iz, ir;
                     if (k >= 0)
                     {
                         if (k == 0) { kt = -ab; lt = -ab; }
                         else { k = Math.Sqrt(k); kt = -ab - k; lt = -ab + k; }
+                    }
+                }
 
-                        if (kt >= 0 && kt < 1.0e+20)
+                double ix, iy, iz, ir;
+                if (kt >= 0 && kt < 1.0e+20)
+                {
+                    ix = (double)(kt * vx) + p.X - this.Data[0];
+                    iy = (double)(kt * vy) + p.Y - this.Data[1];
+                    iz = (double)(kt * vz) + p.Z - this.Data[2];
+
+                    ir = (double)(ix * this.Data[3] + iy * this.Data[4] + iz * this.Data[5]);
+                    if (ir >= 0.0 && ir <= hs)
+                    {
+                        allpt.Add(new Vector3d(p.X + v.X * (double)kt,
+                                                        p.Y + v.Y * (double)kt,
+                                                        p.Z + v.Z * (double)kt));
+                    }
+                }
+                if (lt >= 0 && lt < 1.0e+20 && lt != kt)
+                {
+                    ix = (double)(lt * vx) + p.X - this.Data[0];
+                    iy = (double)(lt * vy) + p.Y - this.Data[1];
+                    iz = (double)(lt * vz) + p.Z - this.Data[2];
+
+                    ir = (double)(ix * this.Data[3] + iy * this.Data[4] + iz * this.Data[5]);
+                    if (ir >= 0.0 && ir <= hs)
+                    {
+                        allpt.Add(new Vector3d(p.X + v.X * (double)lt,
+                                                        p.Y + v.Y * (double)lt,
+                                                        p.Z + v.Z * (double)lt));
+                    }
+                }
+
+                // 円の交わる点を求める
+                int ans1 = 0;
+                int ans2 = 0;
+                double y1 = (double)1.0e+20;
+                double y2 = (double)-1.0e+20;
+
+                if (yd < 0.0)
+                {
+                    if (yy < 0.0) return allpt;
+                    y1 = -yy / yd;
+                    y2 = (-yy + hs) / yd;
+                    ans1 = 1;
+                    ans2 = 2;
+                }
+                else if (yd > 0.0)
+                {
+                    double d = -yy + hs;
+                    if (d < 0.0) return allpt;
+                    y1 = d / yd;
+                    y2 = -yy / yd;
+                    ans2 = 1;
+                    ans1 = 2;
+                }
+
+
+                // 一方の端面との交点の算出
+                if (ans2 <= 2)
+                {
+                    if (y2 >= 0 && y2 < 1.0e+20)
+                    {
+                        ix = (double)(y2 * vx) + p.X - this.Data[0];
+                        iy = (double)(y2 * vy) + p.Y - this.Data[1];
+                        iz = (double)(y2 * vz) + p.Z - this.Data[2];
+
+                        double xd1, xd2, a;
+                        xd1 = ix * this.Data[6] + iy * this.Data[7] + iz * this.Data[8];
+                        xd2 = ix * this.Data[9] + iy * this.Data[10] + iz * this.Data[11];
+
+                        a = 0.0;
+                        if (ans2 == 1)
                         {
-                            ix = (double)(kt * vx) + p.X - this.Data[0];
-                            iy = (double)(kt * vy) + p.Y - this.Data[1];
-                            iz = (double)(kt * vz) + p.Z - this.Data[2];
-
-                            ir = (double)(ix * this.Data[3] + iy * this.Data[4] + iz * this.Data[5]);
-                            if (ir >= 0.0 && ir <= hs)
-                            {
-                                allpt.Add(new Vector3d(p.X + v.X * (double)kt,
-                                                                p.Y + v.Y * (double)kt,
-                                                                p.Z + v.Z * (double)kt));
-                            }
+                            a = r2ss * xd1 * xd1 + r1ss * xd2 * xd2 - r1ss * r2ss;
                         }
-                        if (lt >= 0 && lt < 1.0e+20 && lt != kt)
+                        else
                         {
-                            ix = (double)(lt * vx) + p.X - this.Data[0];
-                            iy = (double)(lt * vy) + p.Y - this.Data[1];
-                            iz = (double)(lt * vz) + p.Z - this.Data[2];
+                            a = r2ss * xd1 * xd1 + r1ss * xd2 * xd2 - r1ss * r2ss * ha2;
+                        }
 
-                            ir = (double)(ix * this.Data[3] + iy * this.Data[4] + iz * this.Data[5]);
-                            if (ir >= 0.0 && ir <= hs)
-                            {
-                                allpt.Add(new Vector3d(p.X + v.X * (double)lt,
-                                                                p.Y + v.Y * (double)lt,
-                                                                p.Z + v.Z * (double)lt));
-                            }
+                        if (a <= 0.0)
+                        {
+                            allpt.Add(new Vector3d(p.X + v.X * (double)y2,
+                                                            p.Y + v.Y * (double)y2,
+                                                         p.Z + v.Z * (double)y2));
                         }
                     }
+                }
 
-                    // 円の交わる点を求める
-                    int ans1 = 0;
-                    int ans2 = 0;
-                    double y1 = (double)1.0e+20;
-                    double y2 = (double)-1.0e+20;
-
-                    if (yd < 0.0)
+                // もう一方の端面との交点の算出
+                if (ans1 <= 2)
+                {
+                    if (y1 >= 0 && y1 < 1.0e+20)
                     {
-                        if (yy < 0.0) return allpt;
-                        y1 = -yy / yd;
-                        y2 = (-yy + hs) / yd;
-                        ans1 = 1;
-                        ans2 = 2;
-                    }
-                    else if (yd > 0.0)
-                    {
-                        double d = -yy + hs;
-                        if (d < 0.0) return allpt;
-                        y1 = d / yd;
-                        y2 = -yy / yd;
-                        ans2 = 1;
-                        ans1 = 2;
-                    }
+                        ix = (double)(y1 * vx) + p.X - this.Data[0];
+                        iy = (double)(y1 * vy) + p.Y - this.Data[1];
+                        iz = (double)(y1 * vz) + p.Z - this.Data[2];
 
+                        double xd1, xd2, a;
+                        xd1 = ix * this.Data[6] + iy * this.Data[7] + iz * this.Data[8];
+                        xd2 = ix * this.Data[9] + iy * this.Data[10] + iz * this.Data[11];
 
-                    // 一方の端面との交点の算出
-                    if (ans2 <= 2)
-                    {
-                        if (y2 >= 0 && y2 < 1.0e+20)
+                        a = 0.0;
+                        if (ans1 == 1)
                         {
-                            ix = (double)(y2 * vx) + p.X - this.Data[0];
-                            iy = (double)(y2 * vy) + p.Y - this.Data[1];
-                            iz = (double)(y2 * vz) + p.Z - this.Data[2];
-
-                            double xd1, xd2, a;
-                            xd1 = ix * this.Data[6] + iy * this.Data[7] + iz * this.Data[8];
-                            xd2 = ix * this.Data[9] + iy * this.Data[10] + iz * this.Data[11];
-
-                            a = 0.0;
-                            if (ans2 == 1)
-                            {
-                                a = r2ss * xd1 * xd1 + r1ss * xd2 * xd2 - r1ss * r2ss;
-                            }
-                            else
-                            {
-                                a = r2ss * xd1 * xd1 + r1ss * xd2 * xd2 - r1ss * r2ss * ha2;
-                            }
-
-                            if (a <= 0.0)
-                            {
-                                allpt.Add(new Vector3d(p.X + v.X * (double)y2,
-                                                                p.Y + v.Y * (double)y2,
-                                                             p.Z + v.Z * (double)y2));
-                            }
+                            a = r2ss * xd1 * xd1 + r1ss * xd2 * xd2 - r1ss * r2ss;
                         }
-                    }
-
-                    // もう一方の端面との交点の算出
-                    if (ans1 <= 2)
-                    {
-                        if (y1 >= 0 && y1 < 1.0e+20)
+                        else
                         {
-                            ix = (double)(y1 * vx) + p.X - this.Data[0];
-                            iy = (double)(y1 * vy) + p.Y - this.Data[1];
-                            iz = (double)(y1 * vz) + p.Z - this.Data[2];
+                            a = r2ss * xd1 * xd1 + r1ss * xd2 * xd2 - r1ss * r2ss * ha2;
+                        }
 
-                            double xd1, xd2, a;
-                            xd1 = ix * this.Data[6] + iy * this.Data[7] + iz * this.Data[8];
-                            xd2 = ix * this.Data[9] + iy * this.Data[10] + iz * this.Data[11];
-
-                            a = 0.0;
-                            if (ans1 == 1)
-                            {
-                                a = r2ss * xd1 * xd1 + r1ss * xd2 * xd2 - r1ss * r2ss;
-                            }
-                            else
-                            {
-                                a = r2ss * xd1 * xd1 + r1ss * xd2 * xd2 - r1ss * r2ss * ha2;
-                            }
-
-                            if (a <= 0.0)
-                            {
-                                allpt.Add(new Vector3d(p.X + v.X * (double)y1,
-                                                                p.Y + v.Y * (double)y1,
-                                                             p.Z + v.Z * (double)y1));
-                            }
+                        if (a <= 0.0)
+                        {
+                            allpt.Add(new Vector3d(p.X + v.X * (double)y1,
+                                                            p.Y + v.Y * (double)y1,
+                                                         p.Z + v.Z * (double)y1));
                         }
                     }
                 }
@@ -489,6 +491,7 @@ namespace telroVex.Utility
         {
             try
             {
+                MaxLength = 0.0;
                 // 柱の高さベクトルの長さ			               
                 double yh = Math.Sqrt(MathUtil.Sqr(Data[3]) + MathUtil.Sqr(Data[4]) + MathUtil.Sqr(Data[5]));
 

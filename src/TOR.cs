@@ -156,13 +156,13 @@ namespace telroVex.Utility
                 
                 #region 角度範囲の確認
                 // Atan2 gives -180..180 degrees; here it and both limits are moved to 0..360 so
-                // they can be compared. For example, -90 becomes 270.
+                // they can be compared, with 360 as 0. For example, -90 becomes 270.
                 a = MathUtil.RadToDeg(a);
                 double ini_ang = Data[5];
                 double end_ang = Data[6];
                 if (a < 0) a = a + 360;
-                if (ini_ang < 0) ini_ang = ini_ang + 360;
-                if (end_ang < 0) end_ang = end_ang + 360;
+                ini_ang = (ini_ang + 360) % 360;
+                end_ang = (end_ang + 360) % 360;
 
                 int flg = 0;
                 //開始と終了の角度が等しい場合
@@ -436,11 +436,12 @@ namespace telroVex.Utility
         {
             try
             {
+                MaxLength = 0.0;
                 int axis = Convert.ToInt32(Data[7]);
                 double ang = ((Math.PI * 2.0) / (double)SIDES);
-                double range = Data[6] - Data[5];
-                // A zero or negative span wraps by 360. So equal angles give a full 360 ring, and
-                // start 300 with end 60 gives 120.
+                double range = (Data[6] - Data[5]) % 360;
+                // A zero or negative span wraps by 360. So equal angles, or angles 360 apart, give
+                // a full 360 ring, and start 300 with end 60 gives 120.
                 if (range <= 0) range += 360;
                 // There are RINGS+1 by SIDES+1 grid points, so the last row and column close each
                 // quad strip. node holds unit normals, and new_node holds world positions.

@@ -283,6 +283,7 @@ namespace telroVex.Utility
         {
 			try
 			{
+				MaxLength = 0.0;
 				double h = Math.Sqrt(MathUtil.Sqr(this.Data[3]) + MathUtil.Sqr(this.Data[4]) + MathUtil.Sqr(this.Data[5]));
 				// rot and the Y rotation together turn the local +Z axis onto the cone axis. When
 				// the axis lies along X (ryz ≈ 0), rot stays 0 and Asin(vx/h) alone gives ±90°.

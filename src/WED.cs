@@ -79,18 +79,18 @@ namespace telroVex.Utility {
           if (v1.Length < 0.000001) throw new Exception(string.Format("[WED] side length 1 are defined in the {0} below the acceptable range. (No={1})", 0.000001, n));
           if (v2.Length < 0.000001) throw new Exception(string.Format("[WED] side length 2 are defined in the {0} below the acceptable range. (No={1})", 0.000001, n));
           if (v3.Length < 0.000001) throw new Exception(string.Format("[WED] side length 3 are defined in the {0} below the acceptable range. (No={1})", 0.000001, n));
-          // Only a dot product above 0.0001 is rejected here.
-          if (GraphUtil.InsideMulti(v1, v2) > 0.0001) throw new Exception(string.Format("[WED] side 1 and side 2 is not defined on orthogonal. (No={0})", n));
-          if (GraphUtil.InsideMulti(v1, v3) > 0.0001) throw new Exception(string.Format("[WED] side 1 and side 3 is not defined on orthogonal. (No={0})", n));
-          if (GraphUtil.InsideMulti(v2, v3) > 0.0001) throw new Exception(string.Format("[WED] side 2 and side 3 is not defined on orthogonal. (No={0})", n));
+          // A dot product above 0.0001 either way is rejected here.
+          if (Math.Abs(GraphUtil.InsideMulti(v1, v2)) > 0.0001) throw new Exception(string.Format("[WED] side 1 and side 2 is not defined on orthogonal. (No={0})", n));
+          if (Math.Abs(GraphUtil.InsideMulti(v1, v3)) > 0.0001) throw new Exception(string.Format("[WED] side 1 and side 3 is not defined on orthogonal. (No={0})", n));
+          if (Math.Abs(GraphUtil.InsideMulti(v2, v3)) > 0.0001) throw new Exception(string.Format("[WED] side 2 and side 3 is not defined on orthogonal. (No={0})", n));
         } else { 
           //日本語エラーメッセージ
           if (v1.Length < 0.000001) throw new Exception(string.Format("[WED]辺1の長さが許容範囲{0}以下で定義されています。(No={1})", 0.000001, n));
           if (v2.Length < 0.000001) throw new Exception(string.Format("[WED]辺2の長さが許容範囲{0}以下で定義されています。(No={1})", 0.000001, n));
           if (v3.Length < 0.000001) throw new Exception(string.Format("[WED]辺3の長さが許容範囲{0}以下で定義されています。(No={1})", 0.000001, n));
-          if (GraphUtil.InsideMulti(v1, v2) > 0.0001) throw new Exception(string.Format("[WED]辺1と辺2が直交に定義されていません。(No={0})", n));
-          if (GraphUtil.InsideMulti(v1, v3) > 0.0001) throw new Exception(string.Format("[WED]辺1と辺3が直交に定義されていません。(No={0})", n));
-          if (GraphUtil.InsideMulti(v2, v3) > 0.0001) throw new Exception(string.Format("[WED]辺2と辺3が直交に定義されていません。(No={0})", n));
+          if (Math.Abs(GraphUtil.InsideMulti(v1, v2)) > 0.0001) throw new Exception(string.Format("[WED]辺1と辺2が直交に定義されていません。(No={0})", n));
+          if (Math.Abs(GraphUtil.InsideMulti(v1, v3)) > 0.0001) throw new Exception(string.Format("[WED]辺1と辺3が直交に定義されていません。(No={0})", n));
+          if (Math.Abs(GraphUtil.InsideMulti(v2, v3)) > 0.0001) throw new Exception(string.Format("[WED]辺2と辺3が直交に定義されていません。(No={0})", n));
         }
 
         //=====================================
@@ -495,6 +495,7 @@ namespace telroVex.Utility {
     //---------------------------------------------  
     override public void MakeSurface() {
       try {
+        MaxLength = 0.0;
         //================================
         //基準点と各辺のベクトル
         Vector3d P = new Vector3d(Data[0], Data[1], Data[2]);

@@ -107,6 +107,13 @@ namespace telroVex.Utility.Tests
                 new[] { V(0, 1.4, 2), V(0.9, 0, 0.1) }, new[] { V(0, 1.6, 2), V(0, 0, -0.1) },
                 V(0, -5, 2), V(0, 1, 0), new[] { V(0, -1.5, 2), V(0, 1.5, 2) },
                 V(-2, -2, -2), V(2, 2, 6), 90);
+            // With a weight of 1 the section is the same all along, and a ray along the axis
+            // crosses the two end caps.
+            TEC straight = new TEC(6, 0, 0, 0, 0, 0, 4, 1, 0, 0, 0, 2, 0, 1.0);
+            List<Vector3d> caps = straight.Intersection(V(0.5, 0, -5), V(0, 0, 1)).OrderBy(h => h.Z).ToList();
+            Assert.Equal(2, caps.Count);
+            Near(V(0.5, 0, 0), caps[0]);
+            Near(V(0.5, 0, 4), caps[1]);
         }
 
         [Fact]
@@ -176,6 +183,11 @@ namespace telroVex.Utility.Tests
                 new[] { V(0.9, 0, 2), V(0, 1.1, 2) }, new[] { V(1.1, 0, 2), V(0, 1.2, 2), V(0, 0, 4.1) },
                 V(-5, 0, 2), V(1, 0, 0), new[] { V(-1, 0, 2), V(1, 0, 2) },
                 V(-r, -r, -r), V(r, r, 4 + r), 18);
+            // Turned about its axis, its faces are met at rounded points, which still count.
+            HEX turned = new HEX(11, 0, 0, -1, 0, 0, 2, 1.7, 0.3, 0.8, 0);
+            for (int b = -9; b <= 9; b++)
+                for (int c = -3; c <= 3; c++)
+                    Assert.Equal(2, turned.Intersection(V(-3, -3 * b, -3 * c), V(1, b, c)).Count);
         }
 
         [Fact]
@@ -289,7 +301,7 @@ namespace telroVex.Utility.Tests
                 { "[RCC]", () => new RCC(9, 0, 0, 0, 0, 0, 0, 1) },
                 { "[RPP]", () => new RPP(9, 2, 0, 0, 1, 0, 1) },
                 { "[BOX]", () => new BOX(9, 0, 0, 0, 1, 0, 0, 1, 1, 0, 0, 0, 1) },
-                { "[REC]", () => new REC(9, 0, 0, 0, 0, 0, 4, 1, 0, 1, 0, 2, 0) },
+                { "[REC]", () => new REC(9, 0, 0, 0, 0, 0, 4, 1, 0, -1, 0, 2, 0) },
                 { "[TEC]", () => new TEC(9, 0, 0, 0, 0, 0, 4, 0, 0, 0, 0, 2, 0, 0.5) },
                 { "[ELL]", () => new ELL(9, 0, 0, 0, 1, 0, 0, 0) },
                 { "[WED]", () => new WED(9, 0, 0, 0, 2, 0, 0, 0, 3, 0, 0, 0, 0) },
