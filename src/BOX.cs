@@ -49,32 +49,32 @@ namespace telroVex.Utility
                 Vector3d v2 = new Vector3d(vx2, vy2, vz2);
                 Vector3d v3 = new Vector3d(vx3, vy3, vz3);
                 // Both branches apply the same checks and differ only in message language. Each
-                // edge must be at least 1e-6 long, and each pair's InsideMulti must be at most
-                // 1e-4 in size.
+                // edge must be at least CGGlobals.EPS long, and each pair's InsideMulti must be at
+                // most CGGlobals.ORTHO_EPS in size.
                 BooleanSwitch bs = new System.Diagnostics.BooleanSwitch("En_Switch", "");
                 if (bs.Enabled)
                 {
-                    if (v1.Length < 1e-6) throw new Exception(string.Format("[BOX] sides 1 length is defined in the {0}" +
-                                                    " below the acceptable range. (No={1})", 1e-6, n));
-                    if (v2.Length < 1e-6) throw new Exception(string.Format("[BOX] sides 2 length is defined in the {0}" +
-                                                    " below the acceptable range. (No={1})", 1e-6, n));
-                    if (v3.Length < 1e-6) throw new Exception(string.Format("[BOX] sides 3 length is defined in the {0}" +
-                                                    " below the acceptable range. (No={1})", 1e-6, n));
-                    if (Math.Abs(GraphUtil.InsideMulti(v1, v2)) > 1e-4) throw new Exception(string.Format("[BOX] side 1 and side 2" +
+                    if (v1.Length < CGGlobals.EPS) throw new Exception(string.Format("[BOX] sides 1 length is defined in the {0}" +
+                                                    " below the acceptable range. (No={1})", CGGlobals.EPS, n));
+                    if (v2.Length < CGGlobals.EPS) throw new Exception(string.Format("[BOX] sides 2 length is defined in the {0}" +
+                                                    " below the acceptable range. (No={1})", CGGlobals.EPS, n));
+                    if (v3.Length < CGGlobals.EPS) throw new Exception(string.Format("[BOX] sides 3 length is defined in the {0}" +
+                                                    " below the acceptable range. (No={1})", CGGlobals.EPS, n));
+                    if (Math.Abs(GraphUtil.InsideMulti(v1, v2)) > CGGlobals.ORTHO_EPS) throw new Exception(string.Format("[BOX] side 1 and side 2" +
                                                                  " is not defined on orthogonal. (No={0})", n));
-                    if (Math.Abs(GraphUtil.InsideMulti(v1, v3)) > 1e-4) throw new Exception(string.Format("[BOX] side 1 and side 3" +
+                    if (Math.Abs(GraphUtil.InsideMulti(v1, v3)) > CGGlobals.ORTHO_EPS) throw new Exception(string.Format("[BOX] side 1 and side 3" +
                                                                  " is not defined on orthogonal. (No={0})", n));
-                    if (Math.Abs(GraphUtil.InsideMulti(v2, v3)) > 1e-4) throw new Exception(string.Format("[BOX] side 2 and side 3" +
+                    if (Math.Abs(GraphUtil.InsideMulti(v2, v3)) > CGGlobals.ORTHO_EPS) throw new Exception(string.Format("[BOX] side 2 and side 3" +
                                                                  " is not defined on orthogonal. (No={0})", n));
                 }
                 else
                 {
-                    if (v1.Length < 1e-6) throw new Exception(string.Format("[BOX]辺1の長さが許容範囲{0}以下で定義されています。(No={1})", 1e-6, n));
-                    if (v2.Length < 1e-6) throw new Exception(string.Format("[BOX]辺2の長さが許容範囲{0}以下で定義されています。(No={1})", 1e-6, n));
-                    if (v3.Length < 1e-6) throw new Exception(string.Format("[BOX]辺3の長さが許容範囲{0}以下で定義されています。(No={1})", 1e-6, n));
-                    if (Math.Abs(GraphUtil.InsideMulti(v1, v2)) > 1e-4) throw new Exception(string.Format("[BOX]辺1と辺2が直交に定義されていません。(No={0})", n));
-                    if (Math.Abs(GraphUtil.InsideMulti(v1, v3)) > 1e-4) throw new Exception(string.Format("[BOX]辺1と辺3が直交に定義されていません。(No={0})", n));
-                    if (Math.Abs(GraphUtil.InsideMulti(v2, v3)) > 1e-4) throw new Exception(string.Format("[BOX]辺2と辺3が直交に定義されていません。(No={0})", n));
+                    if (v1.Length < CGGlobals.EPS) throw new Exception(string.Format("[BOX]辺1の長さが許容範囲{0}以下で定義されています。(No={1})", CGGlobals.EPS, n));
+                    if (v2.Length < CGGlobals.EPS) throw new Exception(string.Format("[BOX]辺2の長さが許容範囲{0}以下で定義されています。(No={1})", CGGlobals.EPS, n));
+                    if (v3.Length < CGGlobals.EPS) throw new Exception(string.Format("[BOX]辺3の長さが許容範囲{0}以下で定義されています。(No={1})", CGGlobals.EPS, n));
+                    if (Math.Abs(GraphUtil.InsideMulti(v1, v2)) > CGGlobals.ORTHO_EPS) throw new Exception(string.Format("[BOX]辺1と辺2が直交に定義されていません。(No={0})", n));
+                    if (Math.Abs(GraphUtil.InsideMulti(v1, v3)) > CGGlobals.ORTHO_EPS) throw new Exception(string.Format("[BOX]辺1と辺3が直交に定義されていません。(No={0})", n));
+                    if (Math.Abs(GraphUtil.InsideMulti(v2, v3)) > CGGlobals.ORTHO_EPS) throw new Exception(string.Format("[BOX]辺2と辺3が直交に定義されていません。(No={0})", n));
                 }
                 #endregion
                 

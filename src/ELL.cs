@@ -64,11 +64,11 @@ namespace telroVex.Utility
                 BooleanSwitch tbs = new BooleanSwitch("En_Switch", "");
                 if (tbs.Enabled == true)
                 {
-                    if (r < 1.0e-6) throw new Exception(String.Format("[ELL] RADIUS is defined in the {0} below the acceptable range. (No={1})", 1.0e-6, n));
+                    if (r < CGGlobals.EPS) throw new Exception(String.Format("[ELL] RADIUS is defined in the {0} below the acceptable range. (No={1})", CGGlobals.EPS, n));
                 }
                 else
                 {
-                    if (r < 1.0e-6) throw new Exception(String.Format("[ELL]半径が許容範囲{0}以下で定義されています。(No={1})", 1.0e-6, n));
+                    if (r < CGGlobals.EPS) throw new Exception(String.Format("[ELL]半径が許容範囲{0}以下で定義されています。(No={1})", CGGlobals.EPS, n));
                 }
 
                 // パラメータの取得

@@ -34,13 +34,13 @@ namespace telroVex.Utility
                 Vector3d v = new Vector3d(vx, vy, vz);
                 if (new System.Diagnostics.BooleanSwitch("En_Switch", "").Enabled == true)
                 {
-                    // A direction shorter than 1e-6 cannot define a plane normal and is rejected
+                    // A direction shorter than CGGlobals.EPS cannot define a plane normal and is rejected
                     // before Data is stored.
-                    if (v.Length < 1e-6) { throw new Exception(string.Format("[HAF] direction vector length is defined in the {0} below the acceptable range. (No={1})", 1e-6, n)); }
+                    if (v.Length < CGGlobals.EPS) { throw new Exception(string.Format("[HAF] direction vector length is defined in the {0} below the acceptable range. (No={1})", CGGlobals.EPS, n)); }
                 }
                 else
                 {
-                    if (v.Length < 1e-6) { throw new Exception(string.Format("[HAF]方向ベクトルの長さが許容範囲{0}以下で定義されています。(No={1})", 1e-6, n)); }
+                    if (v.Length < CGGlobals.EPS) { throw new Exception(string.Format("[HAF]方向ベクトルの長さが許容範囲{0}以下で定義されています。(No={1})", CGGlobals.EPS, n)); }
                 }
                 
                 Number = n;
@@ -161,7 +161,7 @@ namespace telroVex.Utility
                 double th1 = 0.0;
                 // For a direction along X the Y-Z projection is zero and th1 stays 0, which avoids
                 // dividing by zero.
-                if (d > 1E-6)
+                if (d > CGGlobals.EPS)
                 {
                     if (p.Y < 0) { th1 = Math.Acos(p.Z / d); }
                     else { th1 = -Math.Acos(p.Z / d); }

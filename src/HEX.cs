@@ -68,20 +68,20 @@ namespace telroVex.Utility
                 if (enSwitch.Enabled)
                 {
                     // 妥当性チェック
-                    if (v.Length < 1e-06) { throw new Exception(String.Format("HEX] height are defined in {0} below the acceptable range. (No={1})", 1e-06, n)); }
-                    if (w < 1e-06) { throw new Exception(String.Format("[HEX] RADIUS is defined in the {0} below the acceptable range. (No={1})", 1e-06, n)); }
+                    if (v.Length < CGGlobals.EPS) { throw new Exception(String.Format("HEX] height are defined in {0} below the acceptable range. (No={1})", CGGlobals.EPS, n)); }
+                    if (w < CGGlobals.EPS) { throw new Exception(String.Format("[HEX] RADIUS is defined in the {0} below the acceptable range. (No={1})", CGGlobals.EPS, n)); }
                     // The height vector and the side vector must be nearly perpendicular, within
-                    // 0.0001 by GraphUtil.InsideMulti. MakeTable rotates the side vector about the
+                    // CGGlobals.ORTHO_EPS by GraphUtil.InsideMulti. MakeTable rotates the side vector about the
                     // height axis, and that only gives the other hexagon faces when the two are
                     // perpendicular.
-                    if (Math.Abs(GraphUtil.InsideMulti(v, a)) > 0.0001) { throw new Exception(String.Format("[HEX] height and side vectors is not defined on orthogonal. (No={0})", n)); }
+                    if (Math.Abs(GraphUtil.InsideMulti(v, a)) > CGGlobals.ORTHO_EPS) { throw new Exception(String.Format("[HEX] height and side vectors is not defined on orthogonal. (No={0})", n)); }
                 }
                 else
                 {
                     // 妥当性チェック
-                    if (v.Length < 1e-06) { throw new Exception(String.Format("[HEX]高さが許容範囲{0}以下で定義されています。(No={1})", 1e-06, n)); }
-                    if (w < 1e-06) { throw new Exception(String.Format("[HEX]半径が許容範囲{0}以下で定義されています。(No={1})", 1e-06, n)); }
-                    if (Math.Abs(GraphUtil.InsideMulti(v, a)) > 0.0001) { throw new Exception(String.Format("[HEX]高さベクトルと側面ベクトルが直交に定義されていません。(No={0})", n)); }
+                    if (v.Length < CGGlobals.EPS) { throw new Exception(String.Format("[HEX]高さが許容範囲{0}以下で定義されています。(No={1})", CGGlobals.EPS, n)); }
+                    if (w < CGGlobals.EPS) { throw new Exception(String.Format("[HEX]半径が許容範囲{0}以下で定義されています。(No={1})", CGGlobals.EPS, n)); }
+                    if (Math.Abs(GraphUtil.InsideMulti(v, a)) > CGGlobals.ORTHO_EPS) { throw new Exception(String.Format("[HEX]高さベクトルと側面ベクトルが直交に定義されていません。(No={0})", n)); }
                 }
 
                 // Data stores the raw inputs in order: base point 0..2, height vector 3..5, w at
@@ -378,7 +378,7 @@ namespace telroVex.Utility
                 Double m = Math.Sqrt(MathUtil.Sqr(Data[4]) + MathUtil.Sqr(Data[5]));
 
                 Double bufTh = 0;
-                if (m > 1e-06) { if (Data[4] < 0.0) { bufTh = Math.Acos(Data[5] / m); } else { bufTh = (-1.0) * Math.Acos(Data[5] / m); } }
+                if (m > CGGlobals.EPS) { if (Data[4] < 0.0) { bufTh = Math.Acos(Data[5] / m); } else { bufTh = (-1.0) * Math.Acos(Data[5] / m); } }
 
                 Vector3d k = new Vector3d(Data[7], Data[8], Data[9]);
                 // The side vector is carried into the same frame so its angle about Z can be

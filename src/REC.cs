@@ -20,9 +20,8 @@ namespace telroVex.Utility {
                           double vx, double vy, double vz,
                           double r1x, double r1y, double r1z,
                           double r2x, double r2y, double r2z) {
-            // The checks need every vector longer than 1e-06 and every pair nearly orthogonal. The
-            // orthogonality limit of 0.0001 is absolute, so long vectors get a tighter relative
-            // tolerance than short ones.
+            // The checks need every vector at least CGGlobals.EPS long and every pair nearly
+            // orthogonal: the cosine between two of them may not exceed CGGlobals.ORTHO_EPS.
             try {
                 MaxLength = 0.0;
                 var vv = new Vector3d(vx, vy, vz);
@@ -35,21 +34,21 @@ namespace telroVex.Utility {
                 // message.
                 if (boolsw.Enabled) {
                     #region Format Check
-                    if (vv.Length < 1e-06) { throw new Exception(String.Format("[REC] height are defined in {0} below the acceptable range. (No={1})", 1e-06, n)); }
-                    if (rr1.Length < 1e-06) { throw new Exception(String.Format("[REC] minor axis radius are defined in {0} below the acceptable range. (No={1})", 1e-06, n)); }
-                    if (rr2.Length < 1e-06) { throw new Exception(String.Format("REC] major axis radius is defined in the {0} below the acceptable range. (No={1})", 1e-06, n)); }
-                    if (Math.Abs(GraphUtil.InsideMulti(vv, rr1)) > 0.0001) { throw new Exception(String.Format("[REC] height vector and minor axis is not defined on orthogonal. (No={0})", n)); }
-                    if (Math.Abs(GraphUtil.InsideMulti(vv, rr2)) > 0.0001) { throw new Exception(String.Format("[REC] height vector and major axis is not defined on orthogonal. (No={0})", n)); }
-                    if (Math.Abs(GraphUtil.InsideMulti(rr1, rr2)) > 0.0001) { throw new Exception(String.Format("[REC] minor axisr and major axis is not defined on orthogonal. (No={0})", n)); }
+                    if (vv.Length < CGGlobals.EPS) { throw new Exception(String.Format("[REC] height are defined in {0} below the acceptable range. (No={1})", CGGlobals.EPS, n)); }
+                    if (rr1.Length < CGGlobals.EPS) { throw new Exception(String.Format("[REC] minor axis radius are defined in {0} below the acceptable range. (No={1})", CGGlobals.EPS, n)); }
+                    if (rr2.Length < CGGlobals.EPS) { throw new Exception(String.Format("REC] major axis radius is defined in the {0} below the acceptable range. (No={1})", CGGlobals.EPS, n)); }
+                    if (Math.Abs(GraphUtil.InsideMulti(vv, rr1)) > CGGlobals.ORTHO_EPS) { throw new Exception(String.Format("[REC] height vector and minor axis is not defined on orthogonal. (No={0})", n)); }
+                    if (Math.Abs(GraphUtil.InsideMulti(vv, rr2)) > CGGlobals.ORTHO_EPS) { throw new Exception(String.Format("[REC] height vector and major axis is not defined on orthogonal. (No={0})", n)); }
+                    if (Math.Abs(GraphUtil.InsideMulti(rr1, rr2)) > CGGlobals.ORTHO_EPS) { throw new Exception(String.Format("[REC] minor axisr and major axis is not defined on orthogonal. (No={0})", n)); }
                     #endregion
                 } else {
                     #region Format Check
-                    if (vv.Length < 1e-06) { throw new Exception(String.Format("[REC]高さが許容範囲{0}以下で定義されています。(No={1})", 1e-06, n)); }
-                    if (rr1.Length < 1e-06) { throw new Exception(String.Format("[REC]短軸半径が許容範囲{0}以下で定義されています。(No={1})", 1e-06, n)); }
-                    if (rr2.Length < 1e-06) { throw new Exception(String.Format("[REC]長軸半径が許容範囲{0}以下で定義されています。(No={1})", 1e-06, n)); }
-                    if (Math.Abs(GraphUtil.InsideMulti(vv, rr1)) > 0.0001) { throw new Exception(String.Format("[REC]高さベクトルと短軸が直交に定義されていません。(No={0})", n)); }
-                    if (Math.Abs(GraphUtil.InsideMulti(vv, rr2)) > 0.0001) { throw new Exception(String.Format("[REC]高さベクトルと長軸が直交に定義されていません。(No={0})", n)); }
-                    if (Math.Abs(GraphUtil.InsideMulti(rr1, rr2)) > 0.0001) { throw new Exception(String.Format("[REC]短軸と長軸が直交に定義されていません。(No={0})", n)); }
+                    if (vv.Length < CGGlobals.EPS) { throw new Exception(String.Format("[REC]高さが許容範囲{0}以下で定義されています。(No={1})", CGGlobals.EPS, n)); }
+                    if (rr1.Length < CGGlobals.EPS) { throw new Exception(String.Format("[REC]短軸半径が許容範囲{0}以下で定義されています。(No={1})", CGGlobals.EPS, n)); }
+                    if (rr2.Length < CGGlobals.EPS) { throw new Exception(String.Format("[REC]長軸半径が許容範囲{0}以下で定義されています。(No={1})", CGGlobals.EPS, n)); }
+                    if (Math.Abs(GraphUtil.InsideMulti(vv, rr1)) > CGGlobals.ORTHO_EPS) { throw new Exception(String.Format("[REC]高さベクトルと短軸が直交に定義されていません。(No={0})", n)); }
+                    if (Math.Abs(GraphUtil.InsideMulti(vv, rr2)) > CGGlobals.ORTHO_EPS) { throw new Exception(String.Format("[REC]高さベクトルと長軸が直交に定義されていません。(No={0})", n)); }
+                    if (Math.Abs(GraphUtil.InsideMulti(rr1, rr2)) > CGGlobals.ORTHO_EPS) { throw new Exception(String.Format("[REC]短軸と長軸が直交に定義されていません。(No={0})", n)); }
                     #endregion
                 }
 
@@ -285,7 +284,7 @@ namespace telroVex.Utility {
                 double v = Math.Sqrt(Data[3] * Data[3] + Data[4] * Data[4] + Data[5] * Data[5]);
                 r2 = Math.Sqrt((Data[4] * Data[4]) + (Data[5] * Data[5]));
                 th = 0.0;
-                if (r2 > 1e-06) {
+                if (r2 > CGGlobals.EPS) {
                     if (Data[4] < 0.0) {
                         th = Math.Acos(Data[5] / r2);
                     } else {

@@ -7,7 +7,7 @@ using OpenTK.Graphics.OpenGL;
 namespace telroVex.Utility {
     /// <summary>
     /// An axis-aligned box stored as x1, x2, y1, y2, z1, z2 in Data. The constructor requires each
-    /// max to exceed its min by at least 1e-06, so Data always holds an ordered pair per axis.
+    /// max to exceed its min by at least CGGlobals.EPS, so Data always holds an ordered pair per axis.
     /// </summary>
     public class RPP : Geometry {
         public const int COUNT = 6;
@@ -21,15 +21,15 @@ namespace telroVex.Utility {
                 // Both branches run the same checks. The switch only chooses the message language.
                 if (boolsw.Enabled) {
                     #region Format Check
-                    if (x2 - x1 < 1e-06) { throw new Exception(String.Format("[RPP] X thickness are defined in {0} below the acceptable range. (No={1})", 1e-06, n)); }
-                    if (y2 - y1 < 1e-06) { throw new Exception(String.Format("[RPP] Y thickness are defined in {0} below the acceptable range. (No={1})", 1e-06, n)); }
-                    if (z2 - z1 < 1e-06) { throw new Exception(String.Format("[RPP] Z thickness are defined in {0} below the acceptable range. (No={1})", 1e-06, n)); }
+                    if (x2 - x1 < CGGlobals.EPS) { throw new Exception(String.Format("[RPP] X thickness are defined in {0} below the acceptable range. (No={1})", CGGlobals.EPS, n)); }
+                    if (y2 - y1 < CGGlobals.EPS) { throw new Exception(String.Format("[RPP] Y thickness are defined in {0} below the acceptable range. (No={1})", CGGlobals.EPS, n)); }
+                    if (z2 - z1 < CGGlobals.EPS) { throw new Exception(String.Format("[RPP] Z thickness are defined in {0} below the acceptable range. (No={1})", CGGlobals.EPS, n)); }
                     #endregion
                 } else {
                     #region Format Check
-                    if (x2 - x1 < 1e-06) { throw new Exception(String.Format("[RPP]X方向の厚みが許容範囲{0}以下で定義されています。(No={1})", 1e-06, n)); }
-                    if (y2 - y1 < 1e-06) { throw new Exception(String.Format("[RPP]Y方向の厚みが許容範囲{0}以下で定義されています。(No={1})", 1e-06, n)); }
-                    if (z2 - z1 < 1e-06) { throw new Exception(String.Format("[RPP]Z方向の厚みが許容範囲{0}以下で定義されています。(No={1})", 1e-06, n)); }
+                    if (x2 - x1 < CGGlobals.EPS) { throw new Exception(String.Format("[RPP]X方向の厚みが許容範囲{0}以下で定義されています。(No={1})", CGGlobals.EPS, n)); }
+                    if (y2 - y1 < CGGlobals.EPS) { throw new Exception(String.Format("[RPP]Y方向の厚みが許容範囲{0}以下で定義されています。(No={1})", CGGlobals.EPS, n)); }
+                    if (z2 - z1 < CGGlobals.EPS) { throw new Exception(String.Format("[RPP]Z方向の厚みが許容範囲{0}以下で定義されています。(No={1})", CGGlobals.EPS, n)); }
                     #endregion
                 }
 

@@ -82,21 +82,21 @@ namespace telroVex.Utility
                 BooleanSwitch tbs = new BooleanSwitch("En_Switch", "");
                 if (tbs.Enabled == true)
                 {
-                    if (vecH.Length < 1.0e-6) throw new Exception(String.Format("[TEC] height are defined in {0} below the acceptable range. (No={1})", 1.0e-6, n));
-                    if (vecD.Length < 1.0e-6) throw new Exception(String.Format("[TEC] minor axis radius are defined in {0} below the acceptable range.  (No={1})", 1.0e-6, n));
-                    if (vecR.Length < 1.0e-6) throw new Exception(String.Format("[TEC] major axis radius is defined in the {0} below the acceptable range. (No={1})", 1.0e-6, n));
-                    if (Math.Abs(GraphUtil.InsideMulti(vecH, vecD)) > 0.0001) throw new Exception(String.Format("[TEC] height vector and minor axis is not defined on orthogonal. (No={0})", n));
-                    if (Math.Abs(GraphUtil.InsideMulti(vecH, vecR)) > 0.0001) throw new Exception(String.Format("[TEC] height vector and major axis is not defined on orthogonal. (No={0})", n));
-                    if (Math.Abs(GraphUtil.InsideMulti(vecD, vecR)) > 0.0001) throw new Exception(String.Format("[TEC] minor axisr and major axis is not defined on orthogonal. (No={0})", n));
+                    if (vecH.Length < CGGlobals.EPS) throw new Exception(String.Format("[TEC] height are defined in {0} below the acceptable range. (No={1})", CGGlobals.EPS, n));
+                    if (vecD.Length < CGGlobals.EPS) throw new Exception(String.Format("[TEC] minor axis radius are defined in {0} below the acceptable range.  (No={1})", CGGlobals.EPS, n));
+                    if (vecR.Length < CGGlobals.EPS) throw new Exception(String.Format("[TEC] major axis radius is defined in the {0} below the acceptable range. (No={1})", CGGlobals.EPS, n));
+                    if (Math.Abs(GraphUtil.InsideMulti(vecH, vecD)) > CGGlobals.ORTHO_EPS) throw new Exception(String.Format("[TEC] height vector and minor axis is not defined on orthogonal. (No={0})", n));
+                    if (Math.Abs(GraphUtil.InsideMulti(vecH, vecR)) > CGGlobals.ORTHO_EPS) throw new Exception(String.Format("[TEC] height vector and major axis is not defined on orthogonal. (No={0})", n));
+                    if (Math.Abs(GraphUtil.InsideMulti(vecD, vecR)) > CGGlobals.ORTHO_EPS) throw new Exception(String.Format("[TEC] minor axisr and major axis is not defined on orthogonal. (No={0})", n));
                 }
                 else
                 {
-                    if (vecH.Length < 1.0e-6) throw new Exception(String.Format("[TEC]高さが許容範囲{0}以下で定義されています。(No={1})", 1.0e-6, n));
-                    if (vecD.Length < 1.0e-6) throw new Exception(String.Format("[TEC]短軸半径が許容範囲{0}以下で定義されています。(No={1})", 1.0e-6, n));
-                    if (vecR.Length < 1.0e-6) throw new Exception(String.Format("[TEC]長軸半径が許容範囲{0}以下で定義されています。(No={1})", 1.0e-6, n));
-                    if (Math.Abs(GraphUtil.InsideMulti(vecH, vecD)) > 0.0001) throw new Exception(String.Format("[TEC]高さベクトルと短軸が直交に定義されていません。(No={0})", n));
-                    if (Math.Abs(GraphUtil.InsideMulti(vecH, vecR)) > 0.0001) throw new Exception(String.Format("[TEC]高さベクトルと長軸が直交に定義されていません。(No={0})", n));
-                    if (Math.Abs(GraphUtil.InsideMulti(vecD, vecR)) > 0.0001) throw new Exception(String.Format("[TEC]短軸と長軸が直交に定義されていません。(No={0})", n));
+                    if (vecH.Length < CGGlobals.EPS) throw new Exception(String.Format("[TEC]高さが許容範囲{0}以下で定義されています。(No={1})", CGGlobals.EPS, n));
+                    if (vecD.Length < CGGlobals.EPS) throw new Exception(String.Format("[TEC]短軸半径が許容範囲{0}以下で定義されています。(No={1})", CGGlobals.EPS, n));
+                    if (vecR.Length < CGGlobals.EPS) throw new Exception(String.Format("[TEC]長軸半径が許容範囲{0}以下で定義されています。(No={1})", CGGlobals.EPS, n));
+                    if (Math.Abs(GraphUtil.InsideMulti(vecH, vecD)) > CGGlobals.ORTHO_EPS) throw new Exception(String.Format("[TEC]高さベクトルと短軸が直交に定義されていません。(No={0})", n));
+                    if (Math.Abs(GraphUtil.InsideMulti(vecH, vecR)) > CGGlobals.ORTHO_EPS) throw new Exception(String.Format("[TEC]高さベクトルと長軸が直交に定義されていません。(No={0})", n));
+                    if (Math.Abs(GraphUtil.InsideMulti(vecD, vecR)) > CGGlobals.ORTHO_EPS) throw new Exception(String.Format("[TEC]短軸と長軸が直交に定義されていません。(No={0})", n));
                 }
 
                 // パラメータの取得
@@ -504,7 +504,7 @@ namespace telroVex.Utility
                 d = Math.Sqrt(MathUtil.Sqr(Data[4]) + MathUtil.Sqr(Data[5]));
                 a_ast = 0.0;
 
-                if (d > 0.000001)
+                if (d > CGGlobals.EPS)
                 {
                     if (Data[4] < 0.0)
                     {

@@ -55,7 +55,7 @@ namespace telroVex.Utility
                 // every vertex length they emit.
                 MaxLength = 0;
                 // The switch only picks the message language; both branches apply the same limits:
-                // angles within -360..360, both radii at least 1e-6, axis 1, 2 or 3.
+                // angles within -360..360, both radii at least CGGlobals.EPS, axis 1, 2 or 3.
                 BooleanSwitch bs = new System.Diagnostics.BooleanSwitch("En_Switch", "");
                 if (bs.Enabled)
                 {
@@ -63,10 +63,10 @@ namespace telroVex.Utility
                                                             " (-360 from 360) is out. (No={0})", n));
                     if (th2 < -360 || 360 < th2) throw new Exception(string.Format("[TOR] exit angle is defined range" +
                                                             " (-360 from 360) is out. (No={0})", n));
-                    if (r1 < 1e-6) throw new Exception(string.Format("[TOR] torus RADIUS is defined in the {0} below" +
-                                                       " the acceptable range. (No={1})", 1e-6, n));
-                    if (r2 < 1e-6) throw new Exception(string.Format("[TOR] pipe RADIUS is defined in the {0} below" +
-                                                       " the acceptable range. (No={1})", 1e-6, n));
+                    if (r1 < CGGlobals.EPS) throw new Exception(string.Format("[TOR] torus RADIUS is defined in the {0} below" +
+                                                       " the acceptable range. (No={1})", CGGlobals.EPS, n));
+                    if (r2 < CGGlobals.EPS) throw new Exception(string.Format("[TOR] pipe RADIUS is defined in the {0} below" +
+                                                       " the acceptable range. (No={1})", CGGlobals.EPS, n));
                     // Convert.ToInt32 rounds to the nearest integer, so an axis of 2.4 passes as 2
                     // and 2.6 as 3; every method below rounds Data[7] the same way.
                     switch (Convert.ToInt32(ax))
@@ -81,8 +81,8 @@ namespace telroVex.Utility
                 {
                     if (th1 < -360 || 360 < th1) throw new Exception(string.Format("[TOR]開始角度が-360～360の範囲外で定義されています。(No={0})", n));
                     if (th2 < -360 || 360 < th2) throw new Exception(string.Format("[TOR]終了角度が-360～360の範囲外で定義されています。(No={0})", n));
-                    if (r1 < 1e-6) throw new Exception(string.Format("[TOR]トーラス半径が許容範囲{0}以下で定義されています。(No={1})", 1e-6, n));
-                    if (r2 < 1e-6) throw new Exception(string.Format("[TOR]管半径が許容範囲{0}以下で定義されています。(No={1})", 1e-6, n));
+                    if (r1 < CGGlobals.EPS) throw new Exception(string.Format("[TOR]トーラス半径が許容範囲{0}以下で定義されています。(No={1})", CGGlobals.EPS, n));
+                    if (r2 < CGGlobals.EPS) throw new Exception(string.Format("[TOR]管半径が許容範囲{0}以下で定義されています。(No={1})", CGGlobals.EPS, n));
                     switch (Convert.ToInt32(ax))
                     {
                         case 1: break;

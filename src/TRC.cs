@@ -52,13 +52,13 @@ namespace telroVex.Utility
                 BooleanSwitch bs = new BooleanSwitch("En_Switch", "");
                 if (bs.Enabled)
                 {
-                    // The height is the length of the axis vector. It must be at least 1E-6,
+                    // The height is the length of the axis vector. It must be at least CGGlobals.EPS,
                     // because every method divides by it.
-                    if (h < 1E-6) throw new Exception(String.Format("[TRC] height are defined in {0} below the acceptable range. (No={1})", 1E-6, n));
+                    if (h < CGGlobals.EPS) throw new Exception(String.Format("[TRC] height are defined in {0} below the acceptable range. (No={1})", CGGlobals.EPS, n));
                 }
                 else
                 {
-                    if (h < 1E-6) throw new Exception(String.Format("[TRC]高さが許容範囲{0}以下で定義されています。(No={1})", 1E-6, n));
+                    if (h < CGGlobals.EPS) throw new Exception(String.Format("[TRC]高さが許容範囲{0}以下で定義されています。(No={1})", CGGlobals.EPS, n));
                 }
                 this.Number = n;
 
@@ -289,7 +289,7 @@ namespace telroVex.Utility
 				// the axis lies along X (ryz ≈ 0), rot stays 0 and Asin(vx/h) alone gives ±90°.
 				double ryz = Math.Sqrt(MathUtil.Sqr(this.Data[4]) + MathUtil.Sqr(this.Data[5]));
 				double rot = 0;
-				if (ryz > 1E-6)
+				if (ryz > CGGlobals.EPS)
 				{
 					if (this.Data[4] < 0)
 					{

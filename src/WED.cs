@@ -76,21 +76,21 @@ namespace telroVex.Utility {
         System.Diagnostics.BooleanSwitch swEn = new System.Diagnostics.BooleanSwitch("En_Switch", "");
         if (swEn.Enabled) {
           //日本語のエラーメッセージを英訳して、定義する。
-          if (v1.Length < 0.000001) throw new Exception(string.Format("[WED] side length 1 are defined in the {0} below the acceptable range. (No={1})", 0.000001, n));
-          if (v2.Length < 0.000001) throw new Exception(string.Format("[WED] side length 2 are defined in the {0} below the acceptable range. (No={1})", 0.000001, n));
-          if (v3.Length < 0.000001) throw new Exception(string.Format("[WED] side length 3 are defined in the {0} below the acceptable range. (No={1})", 0.000001, n));
-          // A dot product above 0.0001 either way is rejected here.
-          if (Math.Abs(GraphUtil.InsideMulti(v1, v2)) > 0.0001) throw new Exception(string.Format("[WED] side 1 and side 2 is not defined on orthogonal. (No={0})", n));
-          if (Math.Abs(GraphUtil.InsideMulti(v1, v3)) > 0.0001) throw new Exception(string.Format("[WED] side 1 and side 3 is not defined on orthogonal. (No={0})", n));
-          if (Math.Abs(GraphUtil.InsideMulti(v2, v3)) > 0.0001) throw new Exception(string.Format("[WED] side 2 and side 3 is not defined on orthogonal. (No={0})", n));
+          if (v1.Length < CGGlobals.EPS) throw new Exception(string.Format("[WED] side length 1 are defined in the {0} below the acceptable range. (No={1})", CGGlobals.EPS, n));
+          if (v2.Length < CGGlobals.EPS) throw new Exception(string.Format("[WED] side length 2 are defined in the {0} below the acceptable range. (No={1})", CGGlobals.EPS, n));
+          if (v3.Length < CGGlobals.EPS) throw new Exception(string.Format("[WED] side length 3 are defined in the {0} below the acceptable range. (No={1})", CGGlobals.EPS, n));
+          // A dot product above CGGlobals.ORTHO_EPS either way is rejected here.
+          if (Math.Abs(GraphUtil.InsideMulti(v1, v2)) > CGGlobals.ORTHO_EPS) throw new Exception(string.Format("[WED] side 1 and side 2 is not defined on orthogonal. (No={0})", n));
+          if (Math.Abs(GraphUtil.InsideMulti(v1, v3)) > CGGlobals.ORTHO_EPS) throw new Exception(string.Format("[WED] side 1 and side 3 is not defined on orthogonal. (No={0})", n));
+          if (Math.Abs(GraphUtil.InsideMulti(v2, v3)) > CGGlobals.ORTHO_EPS) throw new Exception(string.Format("[WED] side 2 and side 3 is not defined on orthogonal. (No={0})", n));
         } else { 
           //日本語エラーメッセージ
-          if (v1.Length < 0.000001) throw new Exception(string.Format("[WED]辺1の長さが許容範囲{0}以下で定義されています。(No={1})", 0.000001, n));
-          if (v2.Length < 0.000001) throw new Exception(string.Format("[WED]辺2の長さが許容範囲{0}以下で定義されています。(No={1})", 0.000001, n));
-          if (v3.Length < 0.000001) throw new Exception(string.Format("[WED]辺3の長さが許容範囲{0}以下で定義されています。(No={1})", 0.000001, n));
-          if (Math.Abs(GraphUtil.InsideMulti(v1, v2)) > 0.0001) throw new Exception(string.Format("[WED]辺1と辺2が直交に定義されていません。(No={0})", n));
-          if (Math.Abs(GraphUtil.InsideMulti(v1, v3)) > 0.0001) throw new Exception(string.Format("[WED]辺1と辺3が直交に定義されていません。(No={0})", n));
-          if (Math.Abs(GraphUtil.InsideMulti(v2, v3)) > 0.0001) throw new Exception(string.Format("[WED]辺2と辺3が直交に定義されていません。(No={0})", n));
+          if (v1.Length < CGGlobals.EPS) throw new Exception(string.Format("[WED]辺1の長さが許容範囲{0}以下で定義されています。(No={1})", CGGlobals.EPS, n));
+          if (v2.Length < CGGlobals.EPS) throw new Exception(string.Format("[WED]辺2の長さが許容範囲{0}以下で定義されています。(No={1})", CGGlobals.EPS, n));
+          if (v3.Length < CGGlobals.EPS) throw new Exception(string.Format("[WED]辺3の長さが許容範囲{0}以下で定義されています。(No={1})", CGGlobals.EPS, n));
+          if (Math.Abs(GraphUtil.InsideMulti(v1, v2)) > CGGlobals.ORTHO_EPS) throw new Exception(string.Format("[WED]辺1と辺2が直交に定義されていません。(No={0})", n));
+          if (Math.Abs(GraphUtil.InsideMulti(v1, v3)) > CGGlobals.ORTHO_EPS) throw new Exception(string.Format("[WED]辺1と辺3が直交に定義されていません。(No={0})", n));
+          if (Math.Abs(GraphUtil.InsideMulti(v2, v3)) > CGGlobals.ORTHO_EPS) throw new Exception(string.Format("[WED]辺2と辺3が直交に定義されていません。(No={0})", n));
         }
 
         //=====================================
