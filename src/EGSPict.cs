@@ -137,11 +137,10 @@ namespace telroVex.Utility
                     while ((line = stream.ReadLine()) != null)
                     {
                         List<string> lins = line.StringToStringsWithSpace();
-                        string buffer = "", a;
+                        string buffer = "";
                         foreach (string lin in lins)
                         {
-                            a = lin;
-                            buffer = a.ToUpper();
+                            buffer = lin.ToUpper();
                             buff.Add(buffer);
                         }
                         if (buffer == "MEND")
@@ -198,11 +197,10 @@ namespace telroVex.Utility
                         else
                         {
                             List<string> lins = line.StringToStringsWithSpace();
-                            string buffer = "", a;
+                            string buffer = "";
                             foreach (string lin in lins)
                             {
-                                a = lin;
-                                buffer = a.ToUpper();
+                                buffer = lin.ToUpper();
                                 buff.Add(buffer);
                             }
                         }
@@ -758,7 +756,7 @@ namespace telroVex.Utility
                 Vector3d[] vector3ds = new Vector3d[Count];
                 for (int i = 0; i < Count; i++)
                 {
-                    (vector3ds[i]) = this[i].p;
+                    vector3ds[i] = this[i].p;
                 }
                 return vector3ds;
             }

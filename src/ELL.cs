@@ -283,7 +283,7 @@ namespace telroVex.Utility
                 {
                     for (int j = 0; j <= 30; j++)
                     {
-                        double th = (double)j * ang;
+                        double th = j * ang;
                         tt[j, i] = new OpenTK.Vector3d(ax, Math.Cos(th) * ay, Math.Sin(th) * ay);
                         tt[j, i].Normalize();
                         tt[j, i] = GraphUtil.MxM(tt[j, i], rz);

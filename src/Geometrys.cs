@@ -15,11 +15,9 @@ namespace telroVex.Utility
             try
             {
                 List<Vector3d> ll = new List<Vector3d>();
-                List<Vector3d> dl;
                 foreach (Geometry g in this)
                 {
-                    dl = g.Intersection(p, v);
-                    foreach (Vector3d d in dl)
+                    foreach (Vector3d d in g.Intersection(p, v))
                     {
                         ll.Add(d);
                     }

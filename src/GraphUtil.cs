@@ -436,8 +436,7 @@ namespace telroVex.Utility
                 a.Normalize();
                 b.Normalize();
 
-                Vector3d cou;
-                cou = new Vector3d();
+                Vector3d cou = new Vector3d();
                 cou.X = a.Y * b.Z - a.Z * b.Y;
                 cou.Y = a.Z * b.X - a.X * b.Z;
                 cou.Z = a.X * b.Y - a.Y * b.X;
@@ -458,13 +457,9 @@ namespace telroVex.Utility
         /// <param name="v2"></param>
         public static void Swap(ref Vector3d v1, ref Vector3d v2)
         {
-            // The temporary is assigned straight after creation, so the new Vector3d is
-            // overwritten.
             try
             {
-                Vector3d v;
-                v = new Vector3d();
-                v = v1;
+                Vector3d v = v1;
                 v1 = v2;
                 v2 = v;
             }
@@ -1109,7 +1104,6 @@ namespace telroVex.Utility
             {
                 int origo = Bd.GetLength(0);
                 int num = origo - (jisu + 1) / 2;
-                double[] fp = new double[num];
                 double[] fPos = new double[origo];
 
                 for (int j = 0; j < num; j++)

@@ -166,9 +166,7 @@ namespace telroVex.Utility
                     if (p.Y < 0) { th1 = Math.Acos(p.Z / d); }
                     else { th1 = -Math.Acos(p.Z / d); }
                 }
-                double th = Math.Asin(p.X / r);
-                // The rotations turn the local +Z axis onto the plane normal; th is computed but
-                // the angle is recomputed inline.
+                // The rotations turn the local +Z axis onto the plane normal.
                 Matrix4d mx = Matrix4d.RotateY(Math.Asin(p.X / r)) * Matrix4d.RotateX(th1);
                 Matrix4d mx2 = mx * Matrix4d.CreateTranslation(p.X * Data[3], p.Y * Data[3], p.Z * Data[3]);
                 // Each corner of a box takes its x, y and z from entries of s; for example row

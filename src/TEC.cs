@@ -363,38 +363,38 @@ namespace telroVex.Utility
                 double ix, iy, iz, ir;
                 if (kt >= 0 && kt < 1.0e+20)
                 {
-                    ix = (double)(kt * vx) + p.X - this.Data[0];
-                    iy = (double)(kt * vy) + p.Y - this.Data[1];
-                    iz = (double)(kt * vz) + p.Z - this.Data[2];
+                    ix = kt * vx + p.X - this.Data[0];
+                    iy = kt * vy + p.Y - this.Data[1];
+                    iz = kt * vz + p.Z - this.Data[2];
 
-                    ir = (double)(ix * this.Data[3] + iy * this.Data[4] + iz * this.Data[5]);
+                    ir = ix * this.Data[3] + iy * this.Data[4] + iz * this.Data[5];
                     if (ir >= 0.0 && ir <= hs)
                     {
-                        allpt.Add(new Vector3d(p.X + v.X * (double)kt,
-                                                        p.Y + v.Y * (double)kt,
-                                                        p.Z + v.Z * (double)kt));
+                        allpt.Add(new Vector3d(p.X + v.X * kt,
+                                                        p.Y + v.Y * kt,
+                                                        p.Z + v.Z * kt));
                     }
                 }
                 if (lt >= 0 && lt < 1.0e+20 && lt != kt)
                 {
-                    ix = (double)(lt * vx) + p.X - this.Data[0];
-                    iy = (double)(lt * vy) + p.Y - this.Data[1];
-                    iz = (double)(lt * vz) + p.Z - this.Data[2];
+                    ix = lt * vx + p.X - this.Data[0];
+                    iy = lt * vy + p.Y - this.Data[1];
+                    iz = lt * vz + p.Z - this.Data[2];
 
-                    ir = (double)(ix * this.Data[3] + iy * this.Data[4] + iz * this.Data[5]);
+                    ir = ix * this.Data[3] + iy * this.Data[4] + iz * this.Data[5];
                     if (ir >= 0.0 && ir <= hs)
                     {
-                        allpt.Add(new Vector3d(p.X + v.X * (double)lt,
-                                                        p.Y + v.Y * (double)lt,
-                                                        p.Z + v.Z * (double)lt));
+                        allpt.Add(new Vector3d(p.X + v.X * lt,
+                                                        p.Y + v.Y * lt,
+                                                        p.Z + v.Z * lt));
                     }
                 }
 
                 // 円の交わる点を求める
                 int ans1 = 0;
                 int ans2 = 0;
-                double y1 = (double)1.0e+20;
-                double y2 = (double)-1.0e+20;
+                double y1 = 1.0e+20;
+                double y2 = -1.0e+20;
 
                 if (yd < 0.0)
                 {
@@ -420,9 +420,9 @@ namespace telroVex.Utility
                 {
                     if (y2 >= 0 && y2 < 1.0e+20)
                     {
-                        ix = (double)(y2 * vx) + p.X - this.Data[0];
-                        iy = (double)(y2 * vy) + p.Y - this.Data[1];
-                        iz = (double)(y2 * vz) + p.Z - this.Data[2];
+                        ix = y2 * vx + p.X - this.Data[0];
+                        iy = y2 * vy + p.Y - this.Data[1];
+                        iz = y2 * vz + p.Z - this.Data[2];
 
                         double xd1, xd2, a;
                         xd1 = ix * this.Data[6] + iy * this.Data[7] + iz * this.Data[8];
@@ -440,9 +440,9 @@ namespace telroVex.Utility
 
                         if (a <= 0.0)
                         {
-                            allpt.Add(new Vector3d(p.X + v.X * (double)y2,
-                                                            p.Y + v.Y * (double)y2,
-                                                         p.Z + v.Z * (double)y2));
+                            allpt.Add(new Vector3d(p.X + v.X * y2,
+                                                            p.Y + v.Y * y2,
+                                                         p.Z + v.Z * y2));
                         }
                     }
                 }
@@ -452,9 +452,9 @@ namespace telroVex.Utility
                 {
                     if (y1 >= 0 && y1 < 1.0e+20)
                     {
-                        ix = (double)(y1 * vx) + p.X - this.Data[0];
-                        iy = (double)(y1 * vy) + p.Y - this.Data[1];
-                        iz = (double)(y1 * vz) + p.Z - this.Data[2];
+                        ix = y1 * vx + p.X - this.Data[0];
+                        iy = y1 * vy + p.Y - this.Data[1];
+                        iz = y1 * vz + p.Z - this.Data[2];
 
                         double xd1, xd2, a;
                         xd1 = ix * this.Data[6] + iy * this.Data[7] + iz * this.Data[8];
@@ -472,9 +472,9 @@ namespace telroVex.Utility
 
                         if (a <= 0.0)
                         {
-                            allpt.Add(new Vector3d(p.X + v.X * (double)y1,
-                                                            p.Y + v.Y * (double)y1,
-                                                         p.Z + v.Z * (double)y1));
+                            allpt.Add(new Vector3d(p.X + v.X * y1,
+                                                            p.Y + v.Y * y1,
+                                                         p.Z + v.Z * y1));
                         }
                     }
                 }
@@ -562,7 +562,7 @@ namespace telroVex.Utility
                 // 格納用変数
                 for (int i = 0; i <= TEC.SLICES; i++)
                 {
-                    double th = (double)i * ang;
+                    double th = i * ang;
                     spin[i] = new OpenTK.Vector3d(Math.Cos(th), Math.Sin(th), 0.0);
 
                     for (int j = 0; j <= 1; j++)

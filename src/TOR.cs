@@ -438,7 +438,7 @@ namespace telroVex.Utility
             {
                 MaxLength = 0.0;
                 int axis = Convert.ToInt32(Data[7]);
-                double ang = ((Math.PI * 2.0) / (double)SIDES);
+                double ang = ((Math.PI * 2.0) / SIDES);
                 double range = (Data[6] - Data[5]) % 360;
                 // A zero or negative span wraps by 360. So equal angles, or angles 360 apart, give
                 // a full 360 ring, and start 300 with end 60 gives 120.
@@ -467,7 +467,7 @@ namespace telroVex.Utility
 
                 // This is the angular step between rings in radians. For example, a 90 degree span
                 // gives about 0.0524 per ring.
-                double start = MathUtil.DegToRad(range) / (double)RINGS;
+                double start = MathUtil.DegToRad(range) / RINGS;
                 double th = MathUtil.DegToRad(Data[5]);
 
                 for (int i = 0; i <= RINGS; i++)

@@ -132,7 +132,7 @@ namespace telroVex.Utility
 
                 InitializeComponent();
 
-                this.C_DEF_MATRIX = new Matrix4d((double)1.0, (double)0.0, (double)0.0, (double)0.0, (double)0.0, (double)1.0, (double)0.0, (double)0.0, (double)0.0, (double)0.0, (double)1.0, (double)0.0, (double)0.0, (double)0.0, (double)0.0, (double)1.0);
+                this.C_DEF_MATRIX = new Matrix4d(1.0, 0.0, 0.0, 0.0, 0.0, 1.0, 0.0, 0.0, 0.0, 0.0, 1.0, 0.0, 0.0, 0.0, 0.0, 1.0);
 
 
 
@@ -145,10 +145,6 @@ namespace telroVex.Utility
             
 
                 //	行列の初期化
-
-                this.matTranc = new Matrix4d();
-
-                this.matRotate = new Matrix4d();
 
                 this.matTranc = Matrix4d.Identity;
 
@@ -701,8 +697,8 @@ namespace telroVex.Utility
 
                 // Only level 0 is uploaded, so the minification filter is set here rather than
                 // left at its default, which expects a mipmap chain.
-                GL.TexParameter(TextureTarget.Texture2D, TextureParameterName.TextureMinFilter, 0x2601);
-                GL.TexParameter(TextureTarget.Texture2D, TextureParameterName.TextureMagFilter, 0x2601);
+                GL.TexParameter(TextureTarget.Texture2D, TextureParameterName.TextureMinFilter, (int)TextureMinFilter.Linear);
+                GL.TexParameter(TextureTarget.Texture2D, TextureParameterName.TextureMagFilter, (int)TextureMagFilter.Linear);
 
 
                 // The texture is still bound on return, and the caller owns the returned name.
