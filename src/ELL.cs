@@ -258,8 +258,8 @@ namespace telroVex.Utility
                 }
 
                 // 板線の格納
-                Vector3d[,] tt = new Vector3d[31, 31];
-                Vector3d[,] ss = new Vector3d[31, 31];
+                Vector3d[,] tt = new Vector3d[ELL.SLICES + 1, ELL.STACKS + 1];
+                Vector3d[,] ss = new Vector3d[ELL.SLICES + 1, ELL.STACKS + 1];
 
 
                 OpenTK.Matrix4d rz = GraphUtil.CreateRotateMatrix_Y(cos2, sin2) * GraphUtil.CreateRotateMatrix_Z(cos1, sin1);
@@ -268,8 +268,8 @@ namespace telroVex.Utility
                 double pr = this.Data[6] / 2.0;
                 double yz = Math.Sqrt(MathUtil.Sqr(pr) - MathUtil.Sqr(rlon.X) - MathUtil.Sqr(rlon.Y) - MathUtil.Sqr(rlon.Z));
 
-                double ang = (360.0 / 30.0) / 180.0 * Math.PI;
-                double ang2 = (360.0 / 60.0) / 180.0 * Math.PI;
+                double ang = (360.0 / ELL.SLICES) / 180.0 * Math.PI;
+                double ang2 = (360.0 / (2 * ELL.STACKS)) / 180.0 * Math.PI;
                 double cos3 = Math.Cos(ang2);
                 double sin3 = Math.Sin(ang2);
 
@@ -279,9 +279,9 @@ namespace telroVex.Utility
                 bx = ax;
                 by = ay;
 
-                for (int i = 0; i <= 30; i++)
+                for (int i = 0; i <= ELL.STACKS; i++)
                 {
-                    for (int j = 0; j <= 30; j++)
+                    for (int j = 0; j <= ELL.SLICES; j++)
                     {
                         double th = j * ang;
                         tt[j, i] = new OpenTK.Vector3d(ax, Math.Cos(th) * ay, Math.Sin(th) * ay);
@@ -318,16 +318,16 @@ namespace telroVex.Utility
 
                 for (int j = 0; j < ELL.SLICES; j++)
                 {
-                    Surf[su] = new Surface(tt[j, 30], tt[j + 1, 29], tt[j, 29]
-                                                , ss[j, 30], ss[j + 1, 29], ss[j, 29]);
+                    Surf[su] = new Surface(tt[j, ELL.STACKS], tt[j + 1, ELL.STACKS - 1], tt[j, ELL.STACKS - 1]
+                                                , ss[j, ELL.STACKS], ss[j + 1, ELL.STACKS - 1], ss[j, ELL.STACKS - 1]);
 
-                    this.MaxLength = Math.Max(this.MaxLength, ss[j, 30].Length);
-                    this.MaxLength = Math.Max(this.MaxLength, ss[j + 1, 29].Length);
-                    this.MaxLength = Math.Max(this.MaxLength, ss[j, 29].Length);
+                    this.MaxLength = Math.Max(this.MaxLength, ss[j, ELL.STACKS].Length);
+                    this.MaxLength = Math.Max(this.MaxLength, ss[j + 1, ELL.STACKS - 1].Length);
+                    this.MaxLength = Math.Max(this.MaxLength, ss[j, ELL.STACKS - 1].Length);
                     su++;
                 }
 
-                for (int i = 1; i < 29; i++)
+                for (int i = 1; i < ELL.STACKS - 1; i++)
                 {
                     for (int j = 0; j < ELL.SLICES; j++)
                     {

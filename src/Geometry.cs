@@ -286,9 +286,8 @@ namespace telroVex.Utility
                     }
                 }
 
-                // 900 = SLICES*STACKS, which equals 2*SLICES triangles plus (STACKS-2)*SLICES
-                // quads. This must change if SLICES or STACKS change.
-                this.Surf = new Surface[900];
+                // SLICES*STACKS faces: 2*SLICES triangles plus (STACKS-2)*SLICES quads.
+                this.Surf = new Surface[SPH.SLICES * SPH.STACKS];
 
                 Int32 sn = 0;
                 // 先頭

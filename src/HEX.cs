@@ -392,21 +392,21 @@ namespace telroVex.Utility
                 // degrees puts face midpoints, not vertices, on the side direction.
                 if (k.Y < 0.0) { ps = (-1.0) * Math.Acos(k.X / m) + (1.0 * Math.PI / 6.0); } else { ps = Math.Acos(k.X / m) + (1.0 * Math.PI / 6.0); }
 
-                Vector3d[] np = new Vector3d[7];
-                Vector3d[,] pnt = new Vector3d[7, 2];
+                Vector3d[] np = new Vector3d[SLICES + 1];
+                Vector3d[,] pnt = new Vector3d[SLICES + 1, STACKS + 1];
                 Matrix4d rotate = Matrix4d.RotateZ(ps) * Matrix4d.RotateY(Math.Asin(Data[3] / v_abs)) * Matrix4d.RotateX(bufTh);
                 Matrix4d trans = rotate * Matrix4d.CreateTranslation(Data[0], Data[1], Data[2]);
 
-                Double Dph = (2.0 * Math.PI / 6.0);
-                Double Hs = v_abs / 1.0;
+                Double Dph = (2.0 * Math.PI / SLICES);
+                Double Hs = v_abs / STACKS;
                 // The vertex radius is w/sqrt(3), so w is the distance across flats. This matches
                 // the slab width w in MakeTable. For example, w = 3 gives a vertex radius of about
                 // 1.73.
                 Double HsW = Data[6] / Math.Sqrt(3.0);
 
-                // j runs to 6 inclusive, and ring entry 6 equals entry 0. This lets the face loops
-                // use j + 1 without wrapping.
-                for (Int32 j = 0; j <= 6; j++)
+                // j runs to SLICES inclusive, and ring entry SLICES equals entry 0. This lets the
+                // face loops use j + 1 without wrapping.
+                for (Int32 j = 0; j <= SLICES; j++)
                 {
                     Double bx, by, ph;
                     ph = j * Dph;
@@ -415,7 +415,7 @@ namespace telroVex.Utility
                     // Face normals point 30 degrees past vertex j, which is the middle of the edge
                     // from j to j + 1.
                     np[j] = new Vector3d(Math.Cos(ph + (Math.PI / 6.0)), Math.Sin(ph + (Math.PI / 6.0)), 0.0);
-                    for (Int32 i = 0; i <= 1; i++)
+                    for (Int32 i = 0; i <= STACKS; i++)
                     {
                         pnt[j, i] = new Vector3d(bx, by, i * Hs);
                         pnt[j, i] = GraphUtil.MxM(pnt[j, i], trans);
@@ -425,14 +425,14 @@ namespace telroVex.Utility
                 }
 
                 // There are 18 surfaces: 6 bottom triangles, 6 top triangles and 6 side quads.
-                // SurfNum must reach exactly 18.
-                Surf = new Surface[18];
+                // SurfNum must reach exactly SLICES * (STACKS + 2).
+                Surf = new Surface[SLICES * (STACKS + 2)];
 
                 Int32 SurfNum = 0;
                 Vector3d pnt1 = GraphUtil.MxM(new Vector3d(0.0, 0.0, 0.0), trans);
                 Vector3d dir1 = GraphUtil.MxM(new Vector3d(0.0, 0.0, -1.0), rotate);
 
-                for (Int32 j = 0; j < 6; j++)
+                for (Int32 j = 0; j < SLICES; j++)
                 {
                     // 下の面
                     Surf[SurfNum] = new Surface(dir1, dir1, dir1, pnt1, pnt[j+1,0], pnt[j,0]);
@@ -448,7 +448,7 @@ namespace telroVex.Utility
                 Vector3d dir2 = GraphUtil.MxM(new Vector3d(0.0, 0.0, 1.0), rotate);
 
                 
-                for (Int32 j = 0; j < 6; j++)
+                for (Int32 j = 0; j < SLICES; j++)
                 {
                     // 上の面
                     Surf[SurfNum] = new Surface(dir2, dir2, dir2, pnt4, pnt[j,1], pnt[j+1,1]);
@@ -459,9 +459,9 @@ namespace telroVex.Utility
                 }
 
                 // STACKS is 1, so there is one ring of side quads between height 0 and height 1.
-                for (Int32 i = 0; i < 1; i++)
+                for (Int32 i = 0; i < STACKS; i++)
                 {
-                    for (Int32 j = 0; j < 6; j++)
+                    for (Int32 j = 0; j < SLICES; j++)
                     {
                         // 側面
                         Surf[SurfNum] = new Surface(np[j], np[j], np[j], np[j], pnt[j, i],

@@ -314,9 +314,9 @@ namespace telroVex.Utility {
                 var t = w * Matrix4d.CreateTranslation(Data[0], Data[1], Data[2]);
                 double hh = h.Length;
                 double vv = a.Length;
-                // π/15 times SLICES (30) covers a full 2π, so ring 30 lands back on ring 0 and
-                // closes the ellipse. This step has to change if SLICES changes.
-                double ph0 = Math.PI / 15.0;
+                // ph0 times SLICES covers a full 2π, so ring SLICES lands back on ring 0 and closes
+                // the ellipse.
+                double ph0 = 2.0 * Math.PI / SLICES;
                 double dv = v / STACKS;
                 double xx = Math.Cos(ph0), yy = Math.Sin(ph0);
                 double sx = hh * Math.Cos(0.0), sy = vv * Math.Sin(0.0), hx, hy;

@@ -536,8 +536,8 @@ namespace telroVex.Utility
                 }
 
                 // 板線の格納
-                Vector3d[] spin = new Vector3d[31];
-                Vector3d[,] pt = new Vector3d[31, 2];
+                Vector3d[] spin = new Vector3d[TEC.SLICES + 1];
+                Vector3d[,] pt = new Vector3d[TEC.SLICES + 1, TEC.STACKS + 1];
                 OpenTK.Matrix4d matrix_Rz = OpenTK.Matrix4d.RotateZ(b_ast) * OpenTK.Matrix4d.RotateY(Math.Asin(Data[3] / yh)) * OpenTK.Matrix4d.RotateX(a_ast);
                 OpenTK.Matrix4d matrix = matrix_Rz * OpenTK.Matrix4d.CreateTranslation(new Vector3d(Data[0], Data[1], Data[2]));
 
@@ -545,8 +545,8 @@ namespace telroVex.Utility
                 double hr2 = r2Vec.Length;
 
                 //30分割する   
-                double ang = (360.0 / 30.0) / 180.0 * Math.PI;
-                double dv = yh / 1;  //高さ方向のベクトル
+                double ang = (360.0 / TEC.SLICES) / 180.0 * Math.PI;
+                double dv = yh / TEC.STACKS;  //高さ方向のベクトル
 
                 double cang = Math.Cos(ang);
                 double sang = Math.Sin(ang);
@@ -565,7 +565,7 @@ namespace telroVex.Utility
                     double th = i * ang;
                     spin[i] = new OpenTK.Vector3d(Math.Cos(th), Math.Sin(th), 0.0);
 
-                    for (int j = 0; j <= 1; j++)
+                    for (int j = 0; j <= TEC.STACKS; j++)
                     {
                         // 分割した状態の立法体の各板線座標を算出
                         if (j == 0) pt[i, j] = new Vector3d(ax, ay, j * dv);
