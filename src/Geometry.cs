@@ -632,7 +632,7 @@ namespace telroVex.Utility
                 Matrix4d md = m1 * Matrix4d.CreateTranslation(this.Data[0], this.Data[1], this.Data[2]);
 
                 Double th = Math.PI * 2.0 / RCC.SLICES;       // 水平角
-                Double basudg = len / RCC.STACKS;
+                Double dv = len / RCC.STACKS;
 
                 // 頂点の算出
                 for (Int32 i = 0; i <= RCC.SLICES; i++)
@@ -644,7 +644,7 @@ namespace telroVex.Utility
                     Double y = sp[i].Y * this.Data[6];
                     for (Int32 j = 0; j <= RCC.STACKS; j++)
                     {
-                        p3[i, j] = new Vector3d(x, y, j * basudg);
+                        p3[i, j] = new Vector3d(x, y, j * dv);
                         p3[i, j] = GraphUtil.MxM(p3[i, j], md);
                     }
 
