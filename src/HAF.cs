@@ -34,8 +34,8 @@ namespace telroVex.Utility
                 Vector3d v = new Vector3d(vx, vy, vz);
                 if (new System.Diagnostics.BooleanSwitch("En_Switch", "").Enabled == true)
                 {
-                    // A direction shorter than CGGlobals.EPS cannot define a plane normal and is rejected
-                    // before Data is stored.
+                    // A direction shorter than CGGlobals.EPS cannot define a plane normal and is
+                    // rejected before Data is stored.
                     if (v.Length < CGGlobals.EPS) { throw new Exception(string.Format("[HAF] direction vector length is defined in the {0} below the acceptable range. (No={1})", CGGlobals.EPS, n)); }
                 }
                 else

@@ -71,9 +71,9 @@ namespace telroVex.Utility
                     if (v.Length < CGGlobals.EPS) { throw new Exception(String.Format("HEX] height are defined in {0} below the acceptable range. (No={1})", CGGlobals.EPS, n)); }
                     if (w < CGGlobals.EPS) { throw new Exception(String.Format("[HEX] RADIUS is defined in the {0} below the acceptable range. (No={1})", CGGlobals.EPS, n)); }
                     // The height vector and the side vector must be nearly perpendicular, within
-                    // CGGlobals.ORTHO_EPS by GraphUtil.InsideMulti. MakeTable rotates the side vector about the
-                    // height axis, and that only gives the other hexagon faces when the two are
-                    // perpendicular.
+                    // CGGlobals.ORTHO_EPS by GraphUtil.InsideMulti. MakeTable rotates the side
+                    // vector about the height axis, and that only gives the other hexagon faces
+                    // when the two are perpendicular.
                     if (Math.Abs(GraphUtil.InsideMulti(v, a)) > CGGlobals.ORTHO_EPS) { throw new Exception(String.Format("[HEX] height and side vectors is not defined on orthogonal. (No={0})", n)); }
                 }
                 else

@@ -7,7 +7,8 @@ using OpenTK.Graphics.OpenGL;
 namespace telroVex.Utility {
     /// <summary>
     /// An axis-aligned box stored as x1, x2, y1, y2, z1, z2 in Data. The constructor requires each
-    /// max to exceed its min by at least CGGlobals.EPS, so Data always holds an ordered pair per axis.
+    /// max to exceed its min by at least CGGlobals.EPS, so Data always holds an ordered pair per
+    /// axis.
     /// </summary>
     public class RPP : Geometry {
         public const int COUNT = 6;

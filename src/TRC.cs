@@ -52,8 +52,8 @@ namespace telroVex.Utility
                 BooleanSwitch bs = new BooleanSwitch("En_Switch", "");
                 if (bs.Enabled)
                 {
-                    // The height is the length of the axis vector. It must be at least CGGlobals.EPS,
-                    // because every method divides by it.
+                    // The height is the length of the axis vector. It must be at least
+                    // CGGlobals.EPS, because every method divides by it.
                     if (h < CGGlobals.EPS) throw new Exception(String.Format("[TRC] height are defined in {0} below the acceptable range. (No={1})", CGGlobals.EPS, n));
                 }
                 else
