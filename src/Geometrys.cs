@@ -14,18 +14,8 @@ namespace telroVex.Utility
         {
             try
             {
-                List<Vector3d> ll = new List<Vector3d>();
-                foreach (Geometry g in this)
-                {
-                    foreach (Vector3d d in g.Intersection(p, v))
-                    {
-                        ll.Add(d);
-                    }
-                }
-                // Vector3d is not IComparable, so the points are ordered by their length from the
-                // origin, as in Intersection.
-                ll.Sort(new Vector3dLengthComparer());
-                return ll;
+                // The same list as Intersection, ordered by the points' length from the origin.
+                return Intersection(p, v);
             }
             catch
             {
