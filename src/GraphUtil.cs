@@ -100,11 +100,9 @@ namespace telroVex.Utility
                     {
                         for (k = 0; k < NumHeight; k++)
                         {
-                            if (fHeight[k] <= vecList[i].W 
-                                && vecList[i].W < fHeight[k + 1])
-                                fCross[k].Add(vecList[i]);
                             // On a boundary, the band below it takes the vertex too.
-                            else if (vecList[i].W == fHeight[k + 1])
+                            if (fHeight[k] <= vecList[i].W 
+                                && vecList[i].W <= fHeight[k + 1])
                                 fCross[k].Add(vecList[i]);
                         }
                     }
